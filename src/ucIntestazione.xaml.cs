@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PRILAVIO
+{
+    /// <summary>
+    /// Logica di interazione per ucIntestazione.xaml
+    /// </summary>
+    public partial class ucIntstazione : UserControl
+    {
+        public ucIntstazione()
+        {
+            // The class name must match the markup's x:Class, or this call won't compile.
+            InitializeComponent();
+        }
+    }
+}
