@@ -199,6 +199,12 @@ namespace PRILAVIO
                     }
                     default:
                     {
+                        // A new file has no ApplicationSetting (version "0"): create the schema
+                        // from Data\DB.sql, one statement at a time.
+                        foreach (string istruzione in File.ReadAllText(Path.Combine(Brasatec_General.PathData(), "Data", "DB.sql")).Split(';'))
+                            if (istruzione.Trim() != "")
+                                new OleDbCommand(istruzione, miaConn).ExecuteNonQuery();
+                        Aggiorna_Versione_DB(miaConn, currentver);
                         break;
                     }
                 }
@@ -884,6 +890,9 @@ namespace PRILAVIO
                 if (ret)
                     ret = SaveEVENT(ref _BRASATEC_Struct, miaConn);
 
+                if (ret)
+                    ret = SavePARAM(ref _BRASATEC_Struct, miaConn);
+
             }
             miaConn.Close();
             GC.Collect();
@@ -915,6 +924,8 @@ namespace PRILAVIO
                 LoadIO(ref _BRASATEC_Struct, _BRASATEC_Struct.Soluzione.ID_SOLUZIONE, miaConn);
 
                 LoadEVENT(ref _BRASATEC_Struct, _BRASATEC_Struct.Soluzione.ID_SOLUZIONE, miaConn);
+
+                LoadPARAM(ref _BRASATEC_Struct, _BRASATEC_Struct.Soluzione.ID_SOLUZIONE, miaConn);
 
             }
             miaConn.Close();
@@ -2030,7 +2041,8 @@ namespace PRILAVIO
                         _BRASATEC_Struct.Header.CommChannels.GPRS = Convert.ToByte(dr["GPRS"]);
                         _BRASATEC_Struct.Header.CommChannels.GSM = Convert.ToByte(dr["GSM"]);
                         _BRASATEC_Struct.Header.CommChannels.PSTN = Convert.ToByte(dr["PSTN"]);
-                        _BRASATEC_Struct.Options.DelayMissingPSTN = Convert.ToByte(dr["DELAYMISSINGPSTN"]);
+                        _BRASATEC_Struct.Options.DelayMissingPSTN = Convert.ToUInt16(dr["DELAYMISSINGPSTN"]);
+                        _BRASATEC_Struct.Options.MainsFaultDelay = Convert.ToUInt16(dr["MAINSFAULTDELAY"]);
                         _BRASATEC_Struct.Options.CallAttempts = Convert.ToByte(dr["CALLATTEMPTS"]);
                         _BRASATEC_Struct.Options.RepeatMessage = Convert.ToByte(dr["REPEATMESSAGE"]);
                         _BRASATEC_Struct.Options.VoiceVolume = Convert.ToByte(dr["VOLUMEVOCE"]);
@@ -2064,6 +2076,7 @@ namespace PRILAVIO
                         _BRASATEC_Struct.CreditCheck.CreditThreshold = Convert.ToByte(dr["CREDITTHRESHOLD"]);
                         _BRASATEC_Struct.CreditCheck.CreditCheckPeriod = Convert.ToByte(dr["CREDITCHECKPERIOD"]);
                         _BRASATEC_Struct.CreditCheck.NumSmsRedirect = Convert.ToByte(dr["NUMSMSREDIRECT"]);
+                        _BRASATEC_Struct.CreditCheck.Option = Convert.ToByte(dr["OPTION"]);
                     }
                 }
                 mycmd = null;

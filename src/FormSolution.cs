@@ -141,7 +141,7 @@ namespace PRILAVIO
                 Primitives.DataGridColumnHeader headerClicked1 = (Primitives.DataGridColumnHeader)e.OriginalSource;
                 if (headerClicked1 != null)
                 {
-                    if (headerClicked1.Column.Header != _sort)
+                    if (headerClicked1.Column.SortMemberPath != _sort)
                     {
                         direction = ListSortDirection.Ascending;
                     }
@@ -156,7 +156,7 @@ namespace PRILAVIO
                             direction = ListSortDirection.Ascending;
                         }
                     }
-                    var header = headerClicked1.Column.Header as string;
+                    var header = headerClicked1.Column.SortMemberPath;
                     _sort = header;
                     Sort(header, direction);
                     if (direction == ListSortDirection.Ascending)
@@ -215,7 +215,7 @@ namespace PRILAVIO
                 {
                     foreach (var column in dgSolution.Columns)
                     {
-                        if (column.Header == _sort)
+                        if (column.SortMemberPath == _sort)
                         {
                             column.HeaderTemplate =
                               Resources["HeaderTemplateArrowUp"] as DataTemplate;
@@ -226,7 +226,7 @@ namespace PRILAVIO
                 {
                     foreach (var column in dgSolution.Columns)
                     {
-                        if (column.Header == _sort)
+                        if (column.SortMemberPath == _sort)
                         {
                             column.HeaderTemplate =
                               Resources["HeaderTemplateArrowDown"] as DataTemplate;

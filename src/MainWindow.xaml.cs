@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.OleDb;
 using System.IO;
 using System.Windows;
 
@@ -22,7 +24,31 @@ namespace PRILAVIO
         public MainWindow()
         {
             InitializeComponent();
+            OleDbConnection DBConn = new OleDbConnection();
+            if (Database.ApriChiudiConnessione(ref DBConn, "", "", Brasatec_General.PathDataDB(), true))
+            {
+                Database.UpdateDatabase(Brasatec_General.DbVersion, DBConn);
+                Database.LoadLanguage(ref _BRASATEC_Struct.Language, DBConn);
+            }
+            DBConn.Close();
             CaricaLingua();
+            CaricaUtenti();
+
+            FormLogin frmLogin = new FormLogin(ref _BRASATEC_Struct, _DatiGlobali);
+            frmLogin.ShowDialog();
+            // The login window hides instead of closing.
+            frmLogin.Close();
+            if (!frmLogin.log)
+            {
+                Application.Current.Shutdown();
+                return;
+            }
+            if (Database.ApriChiudiConnessione(ref DBConn, "", "", Brasatec_General.PathDataDB(), true))
+            {
+                Database.UpdateLSTL(_BRASATEC_Struct.CurrentUser.IDUser, DBConn);
+                Database.UpdateUSER_RQP(_BRASATEC_Struct.CurrentUser.RQP, _BRASATEC_Struct.CurrentUser.IDUser, DBConn);
+            }
+            DBConn.Close();
 
             for (int i = 0; i < 32; i++)
             {
@@ -50,8 +76,32 @@ namespace PRILAVIO
             StringheFunct.CaricaStringhe(Path.Combine(cartella, _BRASATEC_Struct.Language), _DatiGlobali.StringheGlobali);
         }
 
+        /// <summary>
+        /// Fills S.User from the active users of the database; the slot is IDUSER and each
+        /// encrypted field loses its three-digit ID prefix.
+        /// </summary>
+        private void CaricaUtenti()
+        {
+            DataSet ds = Database.CaricaDatasetUtente("");
+            if (ds == null)
+                return;
+            foreach (DataRow dr in ds.Tables[0].Rows)
+            {
+                int k = Convert.ToInt32(dr["IDUSER"]);
+                _BRASATEC_Struct.User[k].isPresent = true;
+                _BRASATEC_Struct.User[k].IDUser = k;
+                _BRASATEC_Struct.User[k].Username = dr["USERNAME"].ToString();
+                _BRASATEC_Struct.User[k].Password = BRASATEC_Function.DecryptString(dr["PWD"].ToString()).Substring(3);
+                _BRASATEC_Struct.User[k].LVLUSER = BRASATEC_Function.DecryptString(dr["LVLUSER"].ToString()).Substring(3);
+                _BRASATEC_Struct.User[k].Pin_Panel = BRASATEC_Function.DecryptString(dr["PIN_PANEL"].ToString()).Substring(3);
+                _BRASATEC_Struct.User[k].RQP = BRASATEC_Function.DecryptString(dr["RQP"].ToString()).Substring(3);
+            }
+        }
+
         public void ImpostaLingua()
         {
+            mnuApri.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 102, true);
+            mnuSalva.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 103, true);
             mnuFile.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 101, true);
             mnuEsci.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 104, true);
             mnuCentrale.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 105, true);
@@ -78,8 +128,50 @@ namespace PRILAVIO
         {
             FormLanguage frm = new FormLanguage(ref _BRASATEC_Struct, _DatiGlobali) { Owner = this };
             frm.ShowDialog();
+            OleDbConnection DBConn = new OleDbConnection();
+            if (Database.ApriChiudiConnessione(ref DBConn, "", "", Brasatec_General.PathDataDB(), true))
+                Database.UpdateLanguage(_BRASATEC_Struct.Language, DBConn);
+            DBConn.Close();
             CaricaLingua();
             ImpostaLingua();
+        }
+
+        /// <summary>
+        /// Loads the chosen solution into the struct and shows it in every control.
+        /// </summary>
+        private void mnuApri_Click(object sender, RoutedEventArgs e)
+        {
+            FormSolution frm = new FormSolution(ref _BRASATEC_Struct, _DatiGlobali, 0) { Owner = this };
+            frm.ShowDialog();
+            if (frm.ID_SOLUZIONE == -1)
+                return;
+            _BRASATEC_Struct.Soluzione.ID_SOLUZIONE = frm.ID_SOLUZIONE;
+            Database.LoadProgrammazione(ref _BRASATEC_Struct, _DatiGlobali);
+            for (int i = 0; i < 32; i++)
+            {
+                lstContatti[i].StructToForm(i);
+                lstSms[i].StructToForm(i);
+                lstEventi[i].StructToForm(i);
+            }
+        }
+
+        /// <summary>
+        /// Copies every control into the struct; the solution window then saves it.
+        /// </summary>
+        private void mnuSalva_Click(object sender, RoutedEventArgs e)
+        {
+            FormToStruct();
+            new FormSolution(ref _BRASATEC_Struct, _DatiGlobali, 1) { Owner = this }.ShowDialog();
+        }
+
+        private void FormToStruct()
+        {
+            for (int i = 0; i < 32; i++)
+            {
+                lstContatti[i].FormToStruct(i);
+                lstSms[i].FormToStruct(i);
+                lstEventi[i].FormToStruct(i);
+            }
         }
 
         private void mnuSeriale_Click(object sender, RoutedEventArgs e)
