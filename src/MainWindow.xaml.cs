@@ -19,6 +19,7 @@ namespace PRILAVIO
         private List<ucContact> lstContatti = new List<ucContact>();
         private List<ucSms> lstSms = new List<ucSms>();
         private List<ucEventAction> lstEventi = new List<ucEventAction>();
+        private List<ucVoiceMsg> lstMessaggi = new List<ucVoiceMsg>();
         private ucLog ucRegistro;
 
         public MainWindow()
@@ -58,6 +59,11 @@ namespace PRILAVIO
                 pnlSms.Children.Add(lstSms[i]);
                 lstEventi.Add(new ucEventAction(ref _BRASATEC_Struct, i, _DatiGlobali));
                 pnlEventi.Children.Add(lstEventi[i]);
+            }
+            for (int i = 0; i < 100; i++)
+            {
+                lstMessaggi.Add(new ucVoiceMsg(ref _BRASATEC_Struct, i, _DatiGlobali));
+                pnlMessaggi.Children.Add(lstMessaggi[i]);
             }
             ucRegistro = new ucLog(ref _BRASATEC_Struct, 0, _DatiGlobali);
             tabLog.Content = ucRegistro;
@@ -110,9 +116,12 @@ namespace PRILAVIO
             mnuLingua.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 108, true);
             tabContatti.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 112, true);
             tabSms.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 113, true);
+            tabMessaggi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 114, true);
             tabEventi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 116, true);
             tabLog.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 117, true);
             ucRegistro.ImpostaLingua();
+            foreach (ucVoiceMsg uc in lstMessaggi)
+                uc.ImpostaLingua();
             for (int i = 0; i < 32; i++)
             {
                 lstSms[i].ImpostaLingua();
@@ -153,6 +162,8 @@ namespace PRILAVIO
                 lstSms[i].StructToForm(i);
                 lstEventi[i].StructToForm(i);
             }
+            for (int i = 0; i < 100; i++)
+                lstMessaggi[i].StructToForm(i);
         }
 
         /// <summary>
@@ -172,6 +183,8 @@ namespace PRILAVIO
                 lstSms[i].FormToStruct(i);
                 lstEventi[i].FormToStruct(i);
             }
+            for (int i = 0; i < 100; i++)
+                lstMessaggi[i].FormToStruct(i);
         }
 
         private void mnuSeriale_Click(object sender, RoutedEventArgs e)

@@ -109,8 +109,8 @@ namespace PRILAVIO {
         /// <param name="e"></param>
         private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
-            // Start and End go to 0 as well, so CompattaIndirizziVoiceMsg treats the slot as empty
-            // and skips it.
+            // With no samples CompattaIndirizziVoiceMsg skips the slot; Start and End go to 0 as
+            // well.
             _BRASATEC_Struct.VoiceMsg[_index].Samples = null;
             _BRASATEC_Struct.VoiceMsg[_index].Start = 0;
             _BRASATEC_Struct.VoiceMsg[_index].End = 0;
@@ -171,15 +171,15 @@ namespace PRILAVIO {
 
             for (int i = 0; i < _BRASATEC_Struct.VoiceMsg[_index].Samples.Length; i++)
             {
-                // The high nibble is decoded first but written to the odd slot, and the low nibble
-                // to the even slot, so each pair plays low nibble first. The shared state must see
-                // the codes in this order.
-                byte nnn = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0xF0));
+                // The low nibble holds the earlier sample, so it is decoded first into the even
+                // slot, then the high nibble into the odd slot: the shared state sees the codes in
+                // the encoder's order.
+                byte nnn = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0x0F));
+                pcm[i * 2] = global::WAV.IMAADPCM.decodeADPCM(nnn, ref state);
+
+                nnn = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0xF0));
                 nnn = Convert.ToByte(nnn >> 4);
                 pcm[i * 2 + 1] = global::WAV.IMAADPCM.decodeADPCM(nnn, ref state);
-
-                nnn = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0x0F));
-                pcm[i * 2] = global::WAV.IMAADPCM.decodeADPCM(nnn, ref state);
             }
 
             // BitConverter uses machine byte order, little-endian on Windows, which matches WAV
@@ -217,15 +217,13 @@ namespace PRILAVIO {
             // Fixed at 100 slots; VoiceMsg must hold at least 100 entries.
             for (int i = 1; i < 100; i++)
             {
-                if (_BRASATEC_Struct.VoiceMsg[i].Start < _BRASATEC_Struct.VoiceMsg[i].End)
+                // Every slot with samples gets its address, new ones included.
+                if (_BRASATEC_Struct.VoiceMsg[i].Samples != null)
                 {
                     // The next message must begin one past the previous End; for example, with End
                     // 999 and 500 samples it gets Start 1000 and End 1500.
-                    if ((iStartPos + 1) != _BRASATEC_Struct.VoiceMsg[i].Start)
-                    {
-                        _BRASATEC_Struct.VoiceMsg[i].Start = 1 + iStartPos;
-                        _BRASATEC_Struct.VoiceMsg[i].End = 1 + iStartPos + Convert.ToUInt32(_BRASATEC_Struct.VoiceMsg[i].Samples.Length);
-                    }
+                    _BRASATEC_Struct.VoiceMsg[i].Start = 1 + iStartPos;
+                    _BRASATEC_Struct.VoiceMsg[i].End = 1 + iStartPos + Convert.ToUInt32(_BRASATEC_Struct.VoiceMsg[i].Samples.Length);
                     iStartPos = _BRASATEC_Struct.VoiceMsg[i].End;
                 }
             }
