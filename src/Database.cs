@@ -2436,7 +2436,7 @@ namespace PRILAVIO
         }
 
 
-        private static void ScriviStringa(string p, ref byte[] buffer, int LenMax, int offset)
+        internal static void ScriviStringa(string p, ref byte[] buffer, int LenMax, int offset)
         {
             try
             {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.IO;
+using System.IO.Ports;
 using System.Windows;
 
 namespace PRILAVIO
@@ -20,6 +21,8 @@ namespace PRILAVIO
         private List<ucSms> lstSms = new List<ucSms>();
         private List<ucEventAction> lstEventi = new List<ucEventAction>();
         private List<ucVoiceMsg> lstMessaggi = new List<ucVoiceMsg>();
+        private List<ucIo> lstIo = new List<ucIo>();
+        private ucSetting ucImpostazioni;
         private ucLog ucRegistro;
 
         public MainWindow()
@@ -65,6 +68,14 @@ namespace PRILAVIO
                 lstMessaggi.Add(new ucVoiceMsg(ref _BRASATEC_Struct, i, _DatiGlobali));
                 pnlMessaggi.Children.Add(lstMessaggi[i]);
             }
+            MainWindow principale = this;
+            for (int i = 0; i < 8; i++)
+            {
+                lstIo.Add(new ucIo(ref _BRASATEC_Struct, i, _DatiGlobali, ref principale));
+                pnlIo.Children.Add(lstIo[i]);
+            }
+            ucImpostazioni = new ucSetting(ref _BRASATEC_Struct, 0, _DatiGlobali);
+            tabImpostazioni.Content = ucImpostazioni;
             ucRegistro = new ucLog(ref _BRASATEC_Struct, 0, _DatiGlobali);
             tabLog.Content = ucRegistro;
             ImpostaLingua();
@@ -114,12 +125,19 @@ namespace PRILAVIO
             mnuPin.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 106, true);
             mnuSeriale.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 107, true);
             mnuLingua.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 108, true);
+            mnuScrivi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 109, true);
+            mnuLeggiLog.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 110, true);
+            tabImpostazioni.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 111, true);
+            tabIo.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 115, true);
             tabContatti.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 112, true);
             tabSms.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 113, true);
             tabMessaggi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 114, true);
             tabEventi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 116, true);
             tabLog.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 117, true);
             ucRegistro.ImpostaLingua();
+            ucImpostazioni.ImpostaLingua();
+            foreach (ucIo uc in lstIo)
+                uc.ImpostaLingua();
             foreach (ucVoiceMsg uc in lstMessaggi)
                 uc.ImpostaLingua();
             for (int i = 0; i < 32; i++)
@@ -164,6 +182,9 @@ namespace PRILAVIO
             }
             for (int i = 0; i < 100; i++)
                 lstMessaggi[i].StructToForm(i);
+            for (int i = 0; i < 8; i++)
+                lstIo[i].StructToForm(i);
+            ucImpostazioni.StructToForm();
         }
 
         /// <summary>
@@ -185,6 +206,71 @@ namespace PRILAVIO
             }
             for (int i = 0; i < 100; i++)
                 lstMessaggi[i].FormToStruct(i);
+            for (int i = 0; i < 8; i++)
+                lstIo[i].FormToStruct(i);
+            ucImpostazioni.FormToStruct();
+        }
+
+        /// <summary>
+        /// The serial port as the program uses it: 115200 baud, 8E1, DTR on, 100 ms per read.
+        /// </summary>
+        private SerialPort NuovaPorta()
+        {
+            SerialPort port = new SerialPort(_BRASATEC_Struct.PortaSeriale);
+            port.Parity = Parity.Even;
+            port.DataBits = 8;
+            port.StopBits = StopBits.One;
+            port.BaudRate = 115200;
+            port.DtrEnable = true;
+            port.ReadTimeout = 100;
+            return port;
+        }
+
+        /// <summary>
+        /// Sends the whole programming to the device: the image, then the voice messages at the
+        /// addresses CompattaIndirizziVoiceMsg gives them.
+        /// </summary>
+        public void scriviProg()
+        {
+            FormToStruct();
+            if (!BRASATEC_Function.CheckSeriale(ref _BRASATEC_Struct, _DatiGlobali))
+                return;
+            lstMessaggi[0].CompattaIndirizziVoiceMsg();
+            bool ok = false;
+            try
+            {
+                SerialPort port = NuovaPorta();
+                ok = BRASATEC_Comm.WriteProgOptionsToCommunicator(ref port, BRASATEC_Comm.CreaImmagine(_BRASATEC_Struct), ref _BRASATEC_Struct);
+                port.Close();
+            }
+            catch (Exception)
+            {
+            }
+            if (ok)
+                MessageBox.Show(StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 118, true), "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+            else
+                MessageBox.Show(StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 119, true), "", MessageBoxButton.OK, MessageBoxImage.Hand);
+        }
+
+        private void mnuScrivi_Click(object sender, RoutedEventArgs e)
+        {
+            scriviProg();
+        }
+
+        /// <summary>
+        /// Reads the device log into S.Logger and shows it.
+        /// </summary>
+        private void mnuLeggiLog_Click(object sender, RoutedEventArgs e)
+        {
+            if (!BRASATEC_Function.CheckSeriale(ref _BRASATEC_Struct, _DatiGlobali))
+                return;
+            SerialPort port = NuovaPorta();
+            bool ok = BRASATEC_Comm.ReadLogFromCommunicator(ref port, ref _BRASATEC_Struct);
+            port.Close();
+            if (ok)
+                ucRegistro.StructToForm();
+            else
+                MessageBox.Show(StringheFunct.CercaStringa(221, _DatiGlobali.StringheGlobali, 100, true), "", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
 
         private void mnuSeriale_Click(object sender, RoutedEventArgs e)

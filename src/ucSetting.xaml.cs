@@ -303,7 +303,7 @@ namespace PRILAVIO
 
       private void AsciiValidation2(object sender, TextCompositionEventArgs e)
       {
-          Regex regex = new Regex("[^x00-xFE,!,\",£,$,%,&,/,#,]");
+          Regex regex = new Regex("[^\\x00-\\xFE,!,\",£,$,%,&,/,#,]");
           e.Handled = regex.IsMatch(e.Text);
       }
 
@@ -399,9 +399,8 @@ namespace PRILAVIO
               {
                   for (int i = 0; i < 10; i++)
                   {
-                      // list[i] is read for i up to 9 while only Count > 0 is checked, so fewer
-                      // than 10 rows make the index throw and the catch reports it.
-                      if (list.Count > 0)
+                      // Slots past the last list row keep their values.
+                      if (i < list.Count)
                       {
                           object[] row = list[i];
                           TimeSpan offset = (TimeSpan)row[0];
