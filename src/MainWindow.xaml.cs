@@ -117,9 +117,9 @@ namespace PRILAVIO
 
         public void ImpostaLingua()
         {
+            mnuFile.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 101, true);
             mnuApri.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 102, true);
             mnuSalva.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 103, true);
-            mnuFile.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 101, true);
             mnuEsci.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 104, true);
             mnuCentrale.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 105, true);
             mnuPin.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 106, true);
@@ -128,10 +128,10 @@ namespace PRILAVIO
             mnuScrivi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 109, true);
             mnuLeggiLog.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 110, true);
             tabImpostazioni.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 111, true);
-            tabIo.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 115, true);
             tabContatti.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 112, true);
             tabSms.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 113, true);
             tabMessaggi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 114, true);
+            tabIo.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 115, true);
             tabEventi.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 116, true);
             tabLog.Header = StringheFunct.CercaStringa(100, _DatiGlobali.StringheGlobali, 117, true);
             ucRegistro.ImpostaLingua();
@@ -153,6 +153,8 @@ namespace PRILAVIO
 
         private void mnuLingua_Click(object sender, RoutedEventArgs e)
         {
+            // The controls are shown again from the struct after the change, so edits go there first.
+            FormToStruct();
             FormLanguage frm = new FormLanguage(ref _BRASATEC_Struct, _DatiGlobali) { Owner = this };
             frm.ShowDialog();
             OleDbConnection DBConn = new OleDbConnection();
