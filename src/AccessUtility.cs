@@ -54,7 +54,7 @@ namespace PRILAVIO
                 string destinationConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + nomeDb;
                 string sourceConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + mdbPath;
 
-                JetEngine jro = (JRO.JetEngine)System.Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("DE88C160-FF2C-11D1-BB6F-00C04FAE22DA")));
+                JetEngine jro = new JetEngine();
                 // Jet cannot compact in place, so the compacted copy goes to the temporary file
                 // first and is copied back over the original after.
                 jro.CompactDatabase(sourceConnectionString, destinationConnectionString);

@@ -185,14 +185,31 @@ namespace PRILAVIO.Tests
         }
 
         [Fact]
-        public void Backup_CopiaERifiutaUnFileMancante()
+        public void Backup_CopiaCompattaERifiutaUnFileMancante()
         {
+            Brasatec_Struct s = Compilata();
+            s.VoiceMsg[7].Samples = new byte[200000];
+            Assert.True(Database.SaveProgrammazione(ref s, new globaldatatype()));
             string copia = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bdk");
             // The program's own path has '\' separators, which only Windows reads.
             string db = Brasatec_General.PathDataDB().Replace('\\', '/');
             AccessUtility a = new AccessUtility();
             a.Backup(db, copia);
-            Assert.Equal(File.ReadAllBytes(db), File.ReadAllBytes(copia));
+            Database.EliminaProgrammazione(ref s, s.Soluzione.ID_SOLUZIONE);
+            OleDbConnection conn = new OleDbConnection();
+            Assert.True(Database.ApriChiudiConnessione(ref conn, "", "", copia, true));
+            new OleDbCommand("DELETE FROM [DIALERVOICEMSG]", conn).ExecuteNonQuery();
+            conn.Close();
+            long prima = new FileInfo(copia).Length;
+
+            a.Compact(copia);
+            Assert.True(new FileInfo(copia).Length < prima - 150000);
+            Assert.True(Database.ApriChiudiConnessione(ref conn, "", "", copia, true));
+            DataSet ds = new DataSet();
+            new OleDbDataAdapter("SELECT [DESCRIZIONE] FROM [SOLUZIONI]", conn).Fill(ds);
+            conn.Close();
+            Assert.Contains(ds.Tables[0].Rows.Cast<DataRow>(), dr => dr["DESCRIZIONE"].ToString() == "Banca d'Italia");
+
             Exception ex = Assert.Throws<Exception>(() => a.Backup(copia + ".manca", copia));
             Assert.Equal("TheDBFileDoesNotExist", ex.Message);
         }
