@@ -237,7 +237,7 @@ namespace PRILAVIO
                 EventAction[i].CIDeventCode = EventAction[i].SIAactEventCode = EventAction[i].SIArestEventCode = "";
             }
             for (int i = 0; i < TerminalBlockIO.Length; i++)
-                TerminalBlockIO[i].Config.thresholds = new ushort[3];
+                TerminalBlockIO[i].Config.thresholds = new ushort[] { 2781, 32767, 62754 };
             for (int i = 0; i < User.Length; i++)
                 User[i].Username = User[i].Password = User[i].Pin_Panel = User[i].LVLUSER = User[i].RQP = "";
         }

@@ -505,7 +505,7 @@ namespace PRILAVIO
         /// Keeps the three thresholds ordered as v0 &lt; v1 &lt; v2, each at least offset (2780)
         /// apart, then redraws the bands and numeric text. origine 0 reads the values from the
         /// numeric fields and origine 1 reads them from the sliders. Each source writes the other,
-        /// and the resulting ValueChanged events re-enter this method.
+        /// and once the window has loaded the resulting ValueChanged events re-enter this method.
         /// </summary>
         public void UdateSoglie(int origine)
         {
@@ -691,21 +691,25 @@ namespace PRILAVIO
         #region Eventi
         private void nudThr2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            if (inLoad) return;
             UdateSoglie(0);
         }
 
         private void nudThr1_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            if (inLoad) return;
             UdateSoglie(0);
         }
 
         private void nudThr0_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
+            if (inLoad) return;
             UdateSoglie(0);
         }
 
         private void sld2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
+            if (inLoad) return;
             UdateSoglie(1);
         }
 
