@@ -50,7 +50,9 @@ namespace PRILAVIO
             if (Database.ApriChiudiConnessione(ref DBConn, "", "", Brasatec_General.PathDataDB(), true))
             {
                 Database.UpdateLSTL(_BRASATEC_Struct.CurrentUser.IDUser, DBConn);
-                Database.UpdateUSER_RQP(_BRASATEC_Struct.CurrentUser.RQP, _BRASATEC_Struct.CurrentUser.IDUser, DBConn);
+                // RQP is set only by OK; after the automatic login the stored value stays.
+                if (_BRASATEC_Struct.CurrentUser.RQP != null)
+                    Database.UpdateUSER_RQP(_BRASATEC_Struct.CurrentUser.RQP, _BRASATEC_Struct.CurrentUser.IDUser, DBConn);
             }
             DBConn.Close();
 
@@ -143,7 +145,9 @@ namespace PRILAVIO
             for (int i = 0; i < 32; i++)
             {
                 lstSms[i].ImpostaLingua();
-                // These two refill their combos, so the stored values are shown again.
+                // These two refill their combos, so the stored values are shown again. The
+                // supervision section is closed first, while its combo still has a value.
+                lstContatti[i].expSupervision.IsExpanded = false;
                 lstContatti[i].ImpostaLingua();
                 lstContatti[i].StructToForm(i);
                 lstEventi[i].ImpostaLingua();
@@ -277,6 +281,8 @@ namespace PRILAVIO
 
         private void mnuSeriale_Click(object sender, RoutedEventArgs e)
         {
+            // A stored port would be selected again on every drop-down, which hides the window.
+            _BRASATEC_Struct.PortaSeriale = "";
             FormSerial frm = new FormSerial(ref _BRASATEC_Struct, 0, _DatiGlobali) { Owner = this };
             frm.ShowDialog();
             frm.Close();

@@ -441,11 +441,11 @@ namespace PRILAVIO
             // Start and stop times are stored as seconds after midnight. For example, 30600 is
             // shown as 08:30.
             dfrom += TimeSpan.FromSeconds(_BRASATEC_Struct.Contact[index].SupervisionStartTime);
-            txtSupervisionStartTime.Text = dfrom.ToShortTimeString();
+            txtSupervisionStartTime.Text = dfrom.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 
             DateTime dto = new DateTime();
             dto += TimeSpan.FromSeconds(_BRASATEC_Struct.Contact[index].SupervisionStopTime);
-            txtSupervisionStopTime.Text = dto.ToShortTimeString();
+            txtSupervisionStopTime.Text = dto.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 
             //AccountCode
             txtAccountCode.Text = _BRASATEC_Struct.Contact[index].AccountCode;
@@ -1017,12 +1017,12 @@ namespace PRILAVIO
                 }
                 DateTime dfrom = new DateTime();
                 dfrom += TimeSpan.FromSeconds(Convert.ToDouble(superStart));
-                txtSupervisionStartTime.Text = dfrom.ToShortTimeString();
+                txtSupervisionStartTime.Text = dfrom.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 
                 DateTime dto = new DateTime();
                 dto += TimeSpan.FromSeconds(Convert.ToDouble(superStop));
                 
-                txtSupervisionStopTime.Text = dto.ToShortTimeString();
+                txtSupervisionStopTime.Text = dto.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 
             }
 
