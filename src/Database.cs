@@ -615,14 +615,15 @@ namespace PRILAVIO
             DataSet dset = new DataSet();
             try
             {
-                if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathData(), true))
+                if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathDataDB(), true))
                 {
                     string strsql = "";
                     //Quando inserisco un nuovo Utente trovo il numero massimo di ID
                     strsql = "";
                     string avail = "01111111111111111111111111111111111111111111111111";
                     strsql += "INSERT INTO [USERS] VALUES (";
-                    strsql += GetMaxID(miaConn, "[USERS]", "IDUSER") + ", '" + saveLabel(username) + "', '" + saveLabel(pwd) + "', '" + saveLabel(LVL) + "','', '" + avail + "','"+saveLabel(pin)+ "', 1 )";
+                    string id = GetMaxID(miaConn, "[USERS]", "IDUSER").ToString("000");
+                    strsql += id + ", '" + saveLabel(username) + "', '" + BRASATEC_Function.EncryptString(id + pwd) + "', '" + BRASATEC_Function.EncryptString(id + LVL) + "','" + BRASATEC_Function.EncryptString(id) + "', '" + BRASATEC_Function.EncryptString(id + avail) + "','" + BRASATEC_Function.EncryptString(id + pin) + "', 1 )";
                     var mycmd = new OleDbCommand(strsql, miaConn);
                     mycmd.ExecuteNonQuery();
                     mycmd = null;
@@ -705,11 +706,11 @@ namespace PRILAVIO
             DataSet dset = new DataSet();
             try
             {
-                if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathData(), true))
+                if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathDataDB(), true))
                 {
                     string strsql = "";
                     strsql = "";
-                    strsql += "UPDATE [USERS] SET PWD='" + saveLabel(pwd) + "', LVLUSER='" + saveLabel(LVL) + "'";
+                    strsql += "UPDATE [USERS] SET PWD='" + BRASATEC_Function.EncryptString(iduser.ToString("000") + pwd) + "', LVLUSER='" + BRASATEC_Function.EncryptString(iduser.ToString("000") + LVL) + "'";
                     strsql += " WHERE USERNAME='" + saveLabel(username) + "' AND IDUSER=" + iduser.ToString();
                     var mycmd = new OleDbCommand(strsql, miaConn);
                     mycmd.ExecuteNonQuery();
@@ -735,7 +736,7 @@ namespace PRILAVIO
             DataSet dset = new DataSet();
             try
             {
-                if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathData(), true))
+                if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathDataDB(), true))
                 {
                     string strsql = "";
                     strsql = "";
@@ -2003,6 +2004,7 @@ namespace PRILAVIO
             }
             catch (Exception exc)
             {
+                System.Windows.MessageBox.Show(exc.Message);
             }
         }
 

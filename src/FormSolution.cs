@@ -306,6 +306,7 @@ namespace PRILAVIO
             if (Database.ApriChiudiConnessione(ref Con, "", "", Brasatec_General.PathDataDB(), true))
             {
                 txtNUM_SOLUZIONE.Text = Database.GetMaxID(Con, "SOLUZIONI", "ID_SOLUZIONE").ToString("000");
+                Con.Close();
             }
         }
         /// <summary>

@@ -163,6 +163,22 @@ namespace PRILAVIO.Tests
         }
 
         [Fact]
+        public void Utente_InserisciModificaEliminaCifrato()
+        {
+            Assert.True(Database.InserisciUtente("mario", "segreta", "US", "1234"));
+            DataRow dr = Database.CaricaDatasetUtente("mario").Tables[0].Rows[0];
+            int id = Convert.ToInt32(dr["IDUSER"]);
+            Assert.Equal(id.ToString("000") + "segreta", BRASATEC_Function.DecryptString(dr["PWD"].ToString()));
+            Assert.Equal(id.ToString("000") + "1234", BRASATEC_Function.DecryptString(dr["PIN_PANEL"].ToString()));
+            Assert.True(Database.UpdateUtente("mario", "nuova", "AM", id));
+            dr = Database.CaricaDatasetUtente("mario").Tables[0].Rows[0];
+            Assert.Equal(id.ToString("000") + "nuova", BRASATEC_Function.DecryptString(dr["PWD"].ToString()));
+            Assert.Equal(id.ToString("000") + "AM", BRASATEC_Function.DecryptString(dr["LVLUSER"].ToString()));
+            Assert.True(Database.EliminaUtente("mario", id));
+            Assert.Equal(0, Database.CaricaDatasetUtente("mario").Tables[0].Rows.Count);
+        }
+
+        [Fact]
         public void Impostazioni_LinguaUltimoUtenteERicordaPassword()
         {
             DatabaseNuovo.Esegui(conn =>
