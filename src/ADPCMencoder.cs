@@ -37,7 +37,7 @@ namespace PRILAVIO
         public short[] rawSamples;//segnale da codificare
         public byte[] encodedSamples;//segnale codificato
         public short prevsample = 0;//ultimo campione decodificato
-        public sbyte previndex=1;//ultimo index decodificato
+        public sbyte previndex=0;//ultimo index decodificato
 
         //coding
         public void Encode()//encode
@@ -129,9 +129,9 @@ namespace PRILAVIO
 			    // Step 4 - Update previous index
 
                 index += IndexTable[codeword];
-                // The index is held between 50 and 88, so the step never falls below 494.
-                if (index < 50)
-                    index = 50;
+                // The index is held between 0 and 88.
+                if (index < 0)
+                    index = 0;
 
                 if (index > 88)
                     index = 88;
@@ -154,36 +154,36 @@ namespace PRILAVIO
         public void Decode(byte[] codeArr, ref short[] Decode)
 	    {
 		    int sample = 0;	// can accomodate also a negative value
-		    sbyte index = 1;
+		    sbyte index = 0;
 
-		    int codes = codeArr.Length;
+		    int codes = codeArr.Length * 2;
+		    Decode = new short[codes];
 
-		    int outputindex=1;
+		    int outputindex=0;
 
 		    int vpdiff;
 		    int step;
 
-		    // Processes positions 1 to codeArr.Length - 1 of the Decode array, so that array must
-		    // be at least as long as codeArr.
+		    // Two codes per byte, the low nibble first, as Encode packs them; the Decode array is
+		    // made here with one sample per code.
 		    while(outputindex < codes)
 		    {	
-			    short codeword = Decode[outputindex];
+			    short codeword = (short)((codeArr[outputindex / 2] >> ((outputindex & 1) * 4)) & 0xF);
 
 			    // Decode the nibble
                 step = StepSizeTable[index];
 
-			    // Shifting an int step right by 29 or more gives 0 for every table value, since
-			    // the largest is 32767.
-			    vpdiff = step >> 29;
-			    if ((codeword & 4) == 0)
+			    // The same difference as Encode's step 3.
+			    vpdiff = step >> 3;
+			    if ((codeword & 4) != 0)
 				vpdiff += step;
-			    if ((codeword & 2) == 0)
-				vpdiff += step >> 31;
-			    if ((codeword & 1) == 0)
-				vpdiff += step >> 30;
+			    if ((codeword & 2) != 0)
+				vpdiff += step >> 1;
+			    if ((codeword & 1) != 0)
+				vpdiff += step >> 2;
     
 			    // add or subtract to the sample decoded so far
-			    if ((codeword & 8)== 0)
+			    if ((codeword & 8) != 0)
 				    sample -= vpdiff;
 			    else
 				    sample += vpdiff;
@@ -198,7 +198,7 @@ namespace PRILAVIO
 			    }
 
 			    // decode the next index
-			    index= Convert.ToSByte(index + IndexTable[codeword + 1]);
+			    index= Convert.ToSByte(index + IndexTable[codeword]);
 			    // Convert.ToSByte throws OverflowException if the sum leaves the sbyte range; the
 			    // clamps below keep it within 0 to 88.
 			    if (index < 0)
@@ -208,7 +208,7 @@ namespace PRILAVIO
 				    index = 88;
 			    
 			    // store 
-	            Decode[outputindex]=Convert.ToInt16(sample/32767); 
+	            Decode[outputindex]=Convert.ToInt16(sample); 
 			    outputindex++;
 		    }
 	    }
@@ -218,7 +218,7 @@ namespace PRILAVIO
 	    {
             // Decodes one code using the state left by the previous call, so codes must be fed in
             // stream order.
-            short sample = prevsample;
+            int sample = prevsample;
             sbyte index = previndex;	
 
             ushort step;
@@ -226,16 +226,16 @@ namespace PRILAVIO
             // compute next estimate
             step = StepSizeTable[index];	
 
-            // step is a ushort, so shifts of 29 to 31 always give 0 here.
-            short vpdiff = (short)(step >> 29);
+            // The same difference as Encode's step 3.
+            int vpdiff = step >> 3;
 
-            if ((code & 4) == 0) vpdiff = (short)(vpdiff + step);
-            if ((code & 2) == 0) vpdiff = (short)(vpdiff + (step >> 31));
-            if ((code & 1) == 0) vpdiff = (short)(vpdiff + (step >> 30));
+            if ((code & 4) != 0) vpdiff += step;
+            if ((code & 2) != 0) vpdiff += step >> 1;
+            if ((code & 1) != 0) vpdiff += step >> 2;
 
                         
             // add or subtract to the sample decoded so far
-            if ((code & 8)== 0)
+            if ((code & 8) != 0)
                 sample -= vpdiff;
             else
                 sample += vpdiff;
@@ -251,7 +251,7 @@ namespace PRILAVIO
             }
 
             // decode the next index
-            index= Convert.ToSByte(index + IndexTable[code+1]);
+            index= Convert.ToSByte(index + IndexTable[code]);
          
             if (index < 0)
                 index = 0;
@@ -261,10 +261,10 @@ namespace PRILAVIO
 
             // Saves the state for the next call; resetting prevsample and previndex starts a new
             // stream.
-            prevsample=sample;
+            prevsample=(short)sample;
             previndex=index;
 
-            Decode=sample;
+            Decode=(short)sample;
 
 	    }
 
@@ -356,12 +356,10 @@ namespace PRILAVIO
                                 }
                             default:
                                 {
-                                    rawSamples = new short[numberOfSamples];
+                                    rawSamples = new short[numberOfSamples / 2];
                                     if (FormatBitsPerSample == 16)
                                     {
-                                        // Averages each left/right pair into one mono value,
-                                        // filling only the first half of rawSamples; the rest
-                                        // stays zero.
+                                        // Averages each left/right pair into one mono value.
                                         for (int i = 0; i < numberOfSamples; i += 2)
                                         {
                                             rawSamples[i / 2] = (short)(((short)binRfile.ReadInt16() + binRfile.ReadInt16()) / 2);
@@ -372,9 +370,8 @@ namespace PRILAVIO
                                         for (int i = 0; i < numberOfSamples; i += 2)
                                         {
 
-                                            // Reads 8-bit stereo as signed bytes, unlike the mono
-                                            // branch, which subtracts 128 from unsigned bytes.
-                                            rawSamples[i / 2] = (short)(((sbyte)binRfile.ReadSByte() + binRfile.ReadSByte()) / 2);
+                                            // Unsigned bytes with 128 as silence, as in the mono branch.
+                                            rawSamples[i / 2] = (short)((binRfile.ReadByte() - 128 + binRfile.ReadByte() - 128) / 2);
 
                                             if (rawSamples[i / 2] > 0)
                                             {

@@ -93,6 +93,7 @@ namespace PRILAVIO
                 if (File.Exists(filename)) File.Delete(filename);
                 if (cmbVoice.SelectedValue.ToString() != "<select>")
                 {
+                    speaker.Dispose();
                     speaker = new SpeechSynthesizer();
                     speaker.SelectVoice(cmbVoice.SelectedValue.ToString());
                 }
@@ -111,7 +112,12 @@ namespace PRILAVIO
                 DialogResult = true;
                 Close();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                // Disposing also closes the wave file if Speak failed.
+                speaker.Dispose();
+                MessageBox.Show(ex.Message);
+            }
         }
         /// <summary>
         /// Replaces the samples of VoiceMsg[_index] with the encoded data, in a new array of

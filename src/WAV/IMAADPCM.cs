@@ -40,10 +40,10 @@ namespace WAV
             else if (state.valprev < -32768)
                 state.valprev = -32768;
 
-            // Held between 50 and 88, as in the encoder.
+            // Held between 0 and 88, as in the encoder.
             state.index += ADPCMencoder.IndexTable[code & 0xF];
-            if (state.index < 50)
-                state.index = 50;
+            if (state.index < 0)
+                state.index = 0;
             if (state.index > 88)
                 state.index = 88;
 

@@ -26,18 +26,34 @@ namespace PRILAVIO.Tests
         public void DecodeADPCM_RifaLaPredizioneDellEncoderESegueIlTono()
         {
             // The encoder's predictions for +8000, -8000, +8000 from its start state: step 7 gives
-            // 11, then the index is held at 50 (step 876), then 58 (step 1878).
+            // 11, then index 8 (step 16) gives -19, then index 16 (step 34) gives 44.
             ADPCMencoder enc = new ADPCMencoder { rawSamples = new short[] { 8000, -8000, 8000 } };
             enc.Encode();
-            Assert.Equal(new short[] { 11, -1631, 1889 }, Decodifica(enc.encodedSamples).Take(3));
+            Assert.Equal(new short[] { 11, -19, 44 }, Decodifica(enc.encodedSamples).Take(3));
 
-            short[] tono = Enumerable.Range(0, 8000).Select(n => (short)(8000 * Math.Sin(2 * Math.PI * 440 * n / 8000))).ToArray();
-            enc = new ADPCMencoder();
-            Assert.True(enc.OpenWavFile(ADPCMencoderTests.ScriviWav(tono, 8000)));
-            enc.Encode();
-            short[] pcm = Decodifica(enc.encodedSamples);
-            double errore = Math.Sqrt(Enumerable.Range(100, 7900).Average(n => Math.Pow(pcm[n] - tono[n], 2)));
-            Assert.True(errore < 800, "RMS error " + errore);
+            // A loud tone and a quiet one, which needs the small steps.
+            foreach (int ampiezza in new[] { 8000, 100 })
+            {
+                short[] tono = Enumerable.Range(0, 8000).Select(n => (short)(ampiezza * Math.Sin(2 * Math.PI * 440 * n / 8000))).ToArray();
+                enc = new ADPCMencoder();
+                Assert.True(enc.OpenWavFile(ADPCMencoderTests.ScriviWav(tono, 8000)));
+                enc.Encode();
+                short[] pcm = Decodifica(enc.encodedSamples);
+                double errore = Math.Sqrt(Enumerable.Range(100, 7900).Average(n => Math.Pow(pcm[n] - tono[n], 2)));
+                Assert.True(errore < ampiezza / 10, "RMS error " + errore);
+
+                // ADPCMencoder's own decoders give the same samples: the whole array, and one code
+                // at a time in stream order.
+                short[] array = null;
+                enc.Decode(enc.encodedSamples, ref array);
+                Assert.Equal(pcm, array);
+                short campione = 0;
+                Assert.Equal(pcm, Enumerable.Range(0, pcm.Length).Select(n =>
+                {
+                    enc.Decode((byte)((enc.encodedSamples[n / 2] >> (n % 2 * 4)) & 0xF), ref campione);
+                    return campione;
+                }));
+            }
         }
 
         [Fact]
