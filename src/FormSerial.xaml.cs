@@ -55,10 +55,13 @@ namespace PRILAVIO
 
             cmb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
             cmb.SelectedValuePath = ds.Tables[0].Columns["Indice"].ToString();
-            // A saved port that is no longer present leaves nothing selected.
+            // A saved port that is no longer present leaves nothing selected. Selecting the saved
+            // port is not the user's pick, so it does not hide the window.
             if (sel != "")
             {
+                cmb.SelectionChanged -= cmbSerial_SelectionChanged;
                 cmb.SelectedValue = sel;
+                cmb.SelectionChanged += cmbSerial_SelectionChanged;
             }
         }
 

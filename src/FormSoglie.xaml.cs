@@ -289,8 +289,8 @@ namespace PRILAVIO
         /// <summary>
         /// Converts a raw ADC value to the unit currently selected. Inputs 0..4 and inputs above 4
         /// use different circuits and so different formulas. The same formulas are repeated in
-        /// UdateSoglie, txtVolt1_TextChanged and btnVolt1_Click, so a change here must be made in
-        /// all of them.
+        /// UdateSoglie, and their inverses in txtVolt1_TextChanged and btnVolt1_Click, so a change
+        /// here must be made in all of them.
         /// </summary>
         public double ConvertiValore(double startVal)
         {
@@ -962,8 +962,8 @@ namespace PRILAVIO
         }
 
         /// <summary>
-        /// Converts a typed value back to a threshold using the same formulas as ConvertiValore. It
-        /// runs only while Manual1 is set, and a parse error clears Manual1.
+        /// Converts a typed value back to a threshold with the inverse of ConvertiValore's formulas.
+        /// It runs only while Manual1 is set, and a parse error clears Manual1.
         /// </summary>
         private void txtVolt1_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -981,12 +981,12 @@ namespace PRILAVIO
 
                         if (_index <= 4)
                         {
-                            valoRed = (5361.954545454545 * 470 - (vol * 470)) / (vol - 65535);
+                            valoRed = (5361.954545454545 * 470 + vol * 65535) / (vol + 470);
                             valoRed = Math.Round(valoRed, 0);
                         }
                         else
                         {
-                            valoRed = (vol * 500) / (61650 - vol);
+                            valoRed = (vol * 61650) / (vol + 500);
                             valoRed = Math.Round(valoRed, 0);
                         }
 
@@ -996,13 +996,13 @@ namespace PRILAVIO
                     {
                         if (_index <= 4)
                         {
-                            valoRed = (5361.9545 - (vol)) / (-19362.61364);
-                            valoRed = Math.Round(valoRed, 2);
+                            valoRed = 5361.9545 + vol * 19362.61364;
+                            valoRed = Math.Round(valoRed, 0);
                         }
                         else
                         {
-                            valoRed = (vol) / 19660.5;
-                            valoRed = Math.Round(valoRed, 2);
+                            valoRed = (vol) * 19660.5;
+                            valoRed = Math.Round(valoRed, 0);
                         }
                     }
 
@@ -1136,12 +1136,12 @@ namespace PRILAVIO
                     {
                         if (_index <= 4)
                         {
-                            valoRed = (5361.954545454545 * 470 - (vol * 470)) / (vol - 65535);
+                            valoRed = (5361.954545454545 * 470 + vol * 65535) / (vol + 470);
                             valoRed = Math.Round(valoRed, 0);
                         }
                         else
                         {
-                            valoRed = (vol * 500) / (61650 - vol);
+                            valoRed = (vol * 61650) / (vol + 500);
                             valoRed = Math.Round(valoRed, 0);
                         }
                     }
@@ -1149,13 +1149,13 @@ namespace PRILAVIO
                     {
                         if (_index <= 4)
                         {
-                            valoRed = (5361.9545 - (vol)) / (-19362.61364);
-                            valoRed = Math.Round(valoRed, 2);
+                            valoRed = 5361.9545 + vol * 19362.61364;
+                            valoRed = Math.Round(valoRed, 0);
                         }
                         else
                         {
-                            valoRed = (vol) / 19660.5;
-                            valoRed = Math.Round(valoRed, 2);
+                            valoRed = (vol) * 19660.5;
+                            valoRed = Math.Round(valoRed, 0);
                         }
 
                     }

@@ -281,8 +281,6 @@ namespace PRILAVIO
 
         private void mnuSeriale_Click(object sender, RoutedEventArgs e)
         {
-            // A stored port would be selected again on every drop-down, which hides the window.
-            _BRASATEC_Struct.PortaSeriale = "";
             FormSerial frm = new FormSerial(ref _BRASATEC_Struct, 0, _DatiGlobali) { Owner = this };
             frm.ShowDialog();
             frm.Close();

@@ -61,9 +61,9 @@ namespace PRILAVIO
 			_BRASATEC_Struct.Gsm.VolumeIn = (byte)sldVolumeIn.Value;
 			_BRASATEC_Struct.Gsm.VolumeOut = (byte)sldVolumeOut.Value;
 			// SelectedValue is the boxed byte from the "Indice" column, so unboxing it as byte
-			// matches its type exactly. With no item selected the value is null and the cast
-			// throws.
-			_BRASATEC_Struct.Gsm.VolumeBalance = (byte)cmbVolumeBalance.SelectedValue;
+			// matches its type exactly. With no item selected the stored value is kept.
+			if (cmbVolumeBalance.SelectedValue != null)
+				_BRASATEC_Struct.Gsm.VolumeBalance = (byte)cmbVolumeBalance.SelectedValue;
 			_BRASATEC_Struct.Gprs.APN_Name = txtApn.Text;
 			_BRASATEC_Struct.Gprs.User_APN = txtUser.Text;
 			_BRASATEC_Struct.Gprs.Pass_APN = txtPassword.Text;

@@ -74,7 +74,7 @@ namespace PRILAVIO
             lblPolarity.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 104, true);
             lblPullUp.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 107, true);
             ckbSupervision.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 110, true);
-            ckbMonostabile.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 111, true);
+            ckbMonostabile.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, ckbMonostabile.IsChecked == true ? 112 : 111, true);
             cbiOption.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 113, true);
             ckbDeleteAlarm.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 114, true);
             ckbDeleteFault.Content = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 115, true);
@@ -377,6 +377,7 @@ namespace PRILAVIO
             while (fSoglie.write == 1)
             {
                 _main.scriviProg();
+                fSoglie.write = 0;
 
 
 
@@ -384,7 +385,7 @@ namespace PRILAVIO
                 fSoglie = new FormSoglie(_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds, _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.supervision,
                     _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.pullup, _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.polarity, ref _BRASATEC_Struct, _index, _DatiGlobali);
                 fSoglie.ShowDialog();
-                fSoglie.write = 0;
+                StructToForm(_index);
             }
         }
 

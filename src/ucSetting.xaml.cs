@@ -310,7 +310,7 @@ namespace PRILAVIO
       private void AsciiValidation(object sender, TextCompositionEventArgs e)
       {
 
-          Regex regex = new Regex("/^[\0-\u007F]*$/");
+          Regex regex = new Regex("[^\0-\u007F]");
           e.Handled = regex.IsMatch(e.Text);
       }
 
@@ -358,9 +358,9 @@ namespace PRILAVIO
               // 10 out), so the byte cast loses nothing.
               _BRASATEC_Struct.Gsm.VolumeIn = (byte)sldVolumeIn.Value;
               _BRASATEC_Struct.Gsm.VolumeOut = (byte)sldVolumeOut.Value;
-              // Throws when nothing is selected in the combo; the catch then aborts the rest of
-              // the copy.
-              _BRASATEC_Struct.Gsm.VolumeBalance = Convert.ToByte(cmbVolumeBalance.SelectedValue.ToString());
+              // A stored balance outside 0..2 selects nothing and is kept.
+              if (cmbVolumeBalance.SelectedValue != null)
+                  _BRASATEC_Struct.Gsm.VolumeBalance = Convert.ToByte(cmbVolumeBalance.SelectedValue.ToString());
               _BRASATEC_Struct.Gsm.NumSmsForwarding = Convert.ToByte(cmbNumSmsForwarding.SelectedValue.ToString());
               _BRASATEC_Struct.Gprs.APN_Name = txtApn.Text;
               _BRASATEC_Struct.Gprs.User_APN = txtUser.Text;
@@ -374,6 +374,7 @@ namespace PRILAVIO
               if (_BRASATEC_Struct.Header.Pin[2].Length < 6)
               {
                   txtPinInstaller.Password = "22222";
+                  _BRASATEC_Struct.Header.Pin[2] = "2" + txtPinInstaller.Password;
               }
 
               _BRASATEC_Struct.Header.CommChannels.GPRS = BRASATEC_Function.SetBit(_BRASATEC_Struct.Header.CommChannels.GPRS, 0, ckbGprs.IsChecked.Value);
@@ -706,10 +707,12 @@ namespace PRILAVIO
       /// Works out the actual date of a floating transition rule ("week N of month, day of week").
       /// For example, week 5 with Sunday in March 2024: day = 29, March 1st is a Friday (5), so
       /// changeDay = 29 + (7 - 5 + 0) = 31. If a week-5 date runs past the end of the month, one
-      /// week is taken off.
+      /// week is taken off. A fixed-date rule gives its own month and day.
       /// </summary>
       private static DateTime GetFloatingDateRuleDate(TimeZoneInfo.TransitionTime transitionTime, int year)
       {
+          if (transitionTime.IsFixedDateRule)
+              return new DateTime(year, transitionTime.Month, transitionTime.Day, transitionTime.TimeOfDay.Hour, transitionTime.TimeOfDay.Minute, transitionTime.TimeOfDay.Second, DateTimeKind.Unspecified);
           System.Globalization.Calendar c = CultureInfo.CurrentCulture.Calendar;
           int day = (transitionTime.Week * 7) - 6;
           int firstDayOfWeek = (int)c.GetDayOfWeek(new DateTime(year, transitionTime.Month, 1));
@@ -1054,6 +1057,7 @@ namespace PRILAVIO
       private void expCreditCheck_Collapsed(object sender, RoutedEventArgs e)
       {
           expGsm.Visibility = System.Windows.Visibility.Visible;
+          expGprs.Visibility = System.Windows.Visibility.Visible;
       }
 
       /// <summary>
