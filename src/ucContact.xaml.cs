@@ -393,15 +393,12 @@ namespace PRILAVIO
                 try
                 {
                     DateTime SuperTime = new DateTime();
-                    // SupervisionPeriod is in minutes and is added to DateTime's first day, so Day
-                    // starts at 1 and is reduced by one below. For example, 1590 minutes gives Day
-                    // 2, 02:30, shown as "01 02:30".
+                    // SupervisionPeriod is in minutes: whole days, then the hours and minutes left.
+                    // For example, 1590 minutes is shown as "01 02:30".
                     SuperTime += TimeSpan.FromMinutes(_BRASATEC_Struct.Contact[index].SupervisionPeriod);
                     if (_BRASATEC_Struct.Contact[index].SupervisionPeriod != 0)
                     {
-                        int day = SuperTime.Day;
-                        if (day >= 1)
-                            day = day - 1;
+                        uint day = _BRASATEC_Struct.Contact[index].SupervisionPeriod / 1440;
                         // The text must fit the "00 00:00" mask of txtSupervisionPeriod2, which is
                         // days, hours and minutes.
                         txtSupervisionPeriod2.Text = day.ToString("00") + " " + SuperTime.Hour.ToString("00") + ":" + SuperTime.Minute.ToString("00");
@@ -548,7 +545,7 @@ namespace PRILAVIO
 
                         if ((_BRASATEC_Struct.Contact[index].SupervisionStopTime - _BRASATEC_Struct.Contact[index].SupervisionStartTime) < 300)
                         {
-                            _BRASATEC_Struct.Contact[index].SupervisionStopTime = _BRASATEC_Struct.Contact[index].SupervisionStopTime + 300;
+                            _BRASATEC_Struct.Contact[index].SupervisionStopTime = (_BRASATEC_Struct.Contact[index].SupervisionStartTime + 300) % 86400;
                         }
                     }
 
@@ -744,7 +741,7 @@ namespace PRILAVIO
                         if (i < Array.Length)
                             txtKey.Text = txtKey.Text + Char.ConvertFromUtf32(Convert.ToByte(Array[i], 16));
                         else
-                            txtKey.Text = txtKey.Text + Char.ConvertFromUtf32(len);
+                            txtKey.Text = txtKey.Text + ' ';
                     }
                     txtKey.MaxLength = len;
                 }
@@ -762,12 +759,12 @@ namespace PRILAVIO
             // digits plus B–F for 7. Other types accept any input.
             if (cmbType.SelectedValue.ToString() == "11" || cmbType.SelectedValue.ToString() == "200")
             {
-                Regex regex = new Regex("[^0-9,A-F,a-f]+");
+                Regex regex = new Regex("[^0-9A-Fa-f]+");
                 e.Handled = regex.IsMatch(e.Text);
             }
             else if (cmbType.SelectedValue.ToString() == "7")
             {
-                Regex regex = new Regex("[^0-9,B-F,b-f]+");
+                Regex regex = new Regex("[^0-9B-Fb-f]+");
                 e.Handled = regex.IsMatch(e.Text);
             }
         }

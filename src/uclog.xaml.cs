@@ -113,7 +113,7 @@ namespace PRILAVIO
                 {
                     foreach (DataGridColumn lDC in dgLogger.Columns)
                     {
-                        if (lDC.Header == _sort)
+                        if (lDC.SortMemberPath == _sort)
                         {
                             lDC.HeaderTemplate =
                          this.Resources["HeaderTemplateArrowUp"] as DataTemplate;
@@ -123,7 +123,7 @@ namespace PRILAVIO
                 else
                     foreach (DataGridColumn lDC in dgLogger.Columns)
                     {
-                        if (lDC.Header == _sort)
+                        if (lDC.SortMemberPath == _sort)
                         {
                             lDC.HeaderTemplate =
                          this.Resources["HeaderTemplateArrowDown"] as DataTemplate;
@@ -143,8 +143,9 @@ namespace PRILAVIO
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -178,7 +179,7 @@ namespace PRILAVIO
 
             if (headerClicked1 != null && headerClicked1.Column != null)
             {
-                string HeaderByTag = "";
+                string HeaderByTag = _sort;
                 // _sort holds "AbsCount" after a date sort, but the date column's SortMemberPath
                 // is "Data". Mapping back here lets a second click on the date header toggle
                 // direction instead of resetting to Ascending.
