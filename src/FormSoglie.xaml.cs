@@ -205,6 +205,7 @@ namespace PRILAVIO
                 lblRealTime.Content = StringheFunct.CercaStringa(301, _DatiGlobali.StringheGlobali, 115, true);
                 imgButtonRealtime.Source = new BitmapImage(new Uri(@"/Image/play_green.png", UriKind.Relative));
                 listaVal.Clear();
+                cmbPullUp.IsEnabled = true;
             }
             else
             {
