@@ -12,7 +12,7 @@ namespace PRILAVIO
         /// Step index change for each 4-bit code; the sign bit (8) is ignored, so codes 0-3 lower
         /// the step and 4-7 raise it.
         /// </summary>
-        internal static readonly sbyte[] IndexTable =new sbyte[]  { 
+        private static readonly sbyte[] IndexTable =new sbyte[]  { 
             -1, -1, -1, -1, 2, 4, 6, 8,
             -1, -1, -1, -1, 2, 4, 6, 8
         };
@@ -20,7 +20,7 @@ namespace PRILAVIO
         /// <summary>
         /// 89 quantiser step sizes, valid indexes 0 to 88.
         /// </summary>
-        internal static readonly ushort[] StepSizeTable = new ushort[] {
+        private static readonly ushort[] StepSizeTable = new ushort[] {
             7,8,9,10,11,12,13,14,16,17,						
             19,21,23,25,28,31,34,37,41,45,           		
             50,55,60,66,73,80,88,97,107,118,				

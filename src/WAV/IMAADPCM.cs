@@ -18,36 +18,17 @@ namespace WAV
             public int index;
         }
 
+        /// <summary>
+        /// Decodes one code with ADPCMencoder's own decoder, carrying its state in and out.
+        /// </summary>
         public static short decodeADPCM(byte code, ref ADPCMState state)
         {
-            int step = ADPCMencoder.StepSizeTable[state.index];
-
-            int diffq = step >> 3;
-            if ((code & 4) != 0)
-                diffq += step;
-            if ((code & 2) != 0)
-                diffq += step >> 1;
-            if ((code & 1) != 0)
-                diffq += step >> 2;
-
-            if ((code & 8) != 0)
-                state.valprev -= diffq;
-            else
-                state.valprev += diffq;
-
-            if (state.valprev > 32767)
-                state.valprev = 32767;
-            else if (state.valprev < -32768)
-                state.valprev = -32768;
-
-            // Held between 0 and 88, as in the encoder.
-            state.index += ADPCMencoder.IndexTable[code & 0xF];
-            if (state.index < 0)
-                state.index = 0;
-            if (state.index > 88)
-                state.index = 88;
-
-            return (short)state.valprev;
+            ADPCMencoder decoder = new ADPCMencoder { prevsample = (short)state.valprev, previndex = (sbyte)state.index };
+            short sample = 0;
+            decoder.Decode(code, ref sample);
+            state.valprev = decoder.prevsample;
+            state.index = decoder.previndex;
+            return sample;
         }
     }
 }
