@@ -303,8 +303,8 @@ namespace PRILAVIO
                     //Miscellenious extension area
                     if (FormatSize == 18)
                     {
-                        int FormatExtendionSize = binRfile.ReadInt16();
-                        byte[] tempBytes = binRfile.ReadBytes(FormatExtendionSize);
+                        int FormatExtensionSize = binRfile.ReadInt16();
+                        byte[] tempBytes = binRfile.ReadBytes(FormatExtensionSize);
                     }
 
                     //Data Section

@@ -58,7 +58,7 @@ namespace PRILAVIO
         /// thresholds is stored without copying, so slider edits do not write into it. Results
         /// reach the caller only through FormToStruct, when OK is pressed.
         /// </summary>
-        public FormSoglie(ushort[] thresholds, byte supervision, byte pullop, byte polarity, ref Brasatec_Struct BRASATEC_Struct, int index, globaldatatype DatiGlobali)
+        public FormSoglie(ushort[] thresholds, byte supervision, byte pullup, byte polarity, ref Brasatec_Struct BRASATEC_Struct, int index, globaldatatype DatiGlobali)
         {
             this.InitializeComponent();
             _DatiGlobali = DatiGlobali;
@@ -67,7 +67,7 @@ namespace PRILAVIO
             _index = index;
             _thresholds = thresholds; 
             _supervision = supervision;
-            _pullup = pullop;
+            _pullup = pullup;
             _polarity = polarity;
 
             sld0.Value = (double)_thresholds[0];
@@ -88,7 +88,7 @@ namespace PRILAVIO
             ckbSupervision.IsChecked = Convert.ToBoolean(_supervision);
             ImpostaFinestra();
 
-            UdateSoglie(1);
+            UpdateSoglie(1);
 
             inLoad = false;
 
@@ -290,7 +290,7 @@ namespace PRILAVIO
         /// <summary>
         /// Converts a raw ADC value to the unit currently selected. Inputs 0..4 and inputs above 4
         /// use different circuits and so different formulas. The same formulas are repeated in
-        /// UdateSoglie, and their inverses in txtVolt1_TextChanged and btnVolt1_Click, so a change
+        /// UpdateSoglie, and their inverses in txtVolt1_TextChanged and btnVolt1_Click, so a change
         /// here must be made in all of them.
         /// </summary>
         public double ConvertiValore(double startVal)
@@ -508,7 +508,7 @@ namespace PRILAVIO
         /// numeric fields and origine 1 reads them from the sliders. Each source writes the other,
         /// and once the window has loaded the resulting ValueChanged events re-enter this method.
         /// </summary>
-        public void UdateSoglie(int origine)
+        public void UpdateSoglie(int origine)
         {
 
             int max = 61649;
@@ -693,25 +693,25 @@ namespace PRILAVIO
         private void nudThr2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             if (inLoad) return;
-            UdateSoglie(0);
+            UpdateSoglie(0);
         }
 
         private void nudThr1_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             if (inLoad) return;
-            UdateSoglie(0);
+            UpdateSoglie(0);
         }
 
         private void nudThr0_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             if (inLoad) return;
-            UdateSoglie(0);
+            UpdateSoglie(0);
         }
 
         private void sld2_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             if (inLoad) return;
-            UdateSoglie(1);
+            UpdateSoglie(1);
         }
 
         private void btnRealtime_Click(object sender, RoutedEventArgs e)
@@ -931,13 +931,13 @@ namespace PRILAVIO
 
         private void rdbVolt_Checked(object sender, RoutedEventArgs e)
         {
-            UdateSoglie(1);
+            UpdateSoglie(1);
             AggiornaRealTime();
         }
 
         private void rdbVolt_Unchecked(object sender, RoutedEventArgs e)
         {
-            UdateSoglie(1);
+            UpdateSoglie(1);
             AggiornaRealTime();
         }
 

@@ -363,7 +363,7 @@ namespace PRILAVIO
         }
         private void btnBackUp_Click(object sender, RoutedEventArgs e)
         {
-            BacukUpDB();
+            BackUpDB();
         }
 
         /// <summary>
@@ -371,7 +371,7 @@ namespace PRILAVIO
         /// empty and nothing happens. An existing file at that path is deleted first, and only the
         /// copy is compacted, never the live database.
         /// </summary>
-        public void BacukUpDB()
+        public void BackUpDB()
         {
             Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
             dialog.Filter = "Export Files (*.bdk)|*.bdk";

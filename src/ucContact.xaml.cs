@@ -53,7 +53,7 @@ namespace PRILAVIO
             //Inserisce nuova lingua
             lblLabel.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 105, true);
             lblType.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 106, true);
-            lblSupervsion.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 113, true);
+            lblSupervision.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 113, true);
             lblSupervisionStartTime.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 114, true);
             lblSupervisionStopTime.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 115, true);
             lblVoiceMessage.Content = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 116, true);
@@ -79,7 +79,7 @@ namespace PRILAVIO
             Regex regex = new Regex("[^0-9.]+");
             e.Handled = regex.IsMatch(e.Text);
         }
-        private void TelphoneValidationTextBox(object sender, TextCompositionEventArgs e)
+        private void TelephoneValidationTextBox(object sender, TextCompositionEventArgs e)
         {
             Regex regex = new Regex("[^0-9.,*#+]+");
             e.Handled = regex.IsMatch(e.Text);

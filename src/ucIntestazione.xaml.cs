@@ -6,9 +6,9 @@ namespace PRILAVIO
     /// <summary>
     /// Logica di interazione per ucIntestazione.xaml
     /// </summary>
-    public partial class ucIntstazione : UserControl
+    public partial class ucIntestazione : UserControl
     {
-        public ucIntstazione()
+        public ucIntestazione()
         {
             // The class name must match the markup's x:Class, or this call won't compile.
             InitializeComponent();

@@ -547,7 +547,7 @@ namespace PRILAVIO
         /// <summary>
         /// The wiring dialog receives the form values first, so it sees the current edits.
         /// </summary>
-        private void btnCamblaggio_Click(object sender, RoutedEventArgs e)
+        private void btnCablaggio_Click(object sender, RoutedEventArgs e)
         {
             FormToStruct(_index);
             FormImg fSoglie = new FormImg(ref _BRASATEC_Struct, _index, _DatiGlobali);

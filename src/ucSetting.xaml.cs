@@ -131,7 +131,7 @@ namespace PRILAVIO
         /// Lets only digits, comma, '*' and '#' through; the comma sits inside the character class,
         /// so it is allowed as a literal character too.
         /// </summary>
-        private void TelphoneValidationTextBox(object sender, TextCompositionEventArgs e)
+        private void TelephoneValidationTextBox(object sender, TextCompositionEventArgs e)
       {
           Regex regex = new Regex("[^0-9,*#]");
           e.Handled = regex.IsMatch(e.Text);
@@ -767,16 +767,16 @@ namespace PRILAVIO
           else
               TimeZoneString = timezone;
 
-          // If the zone lookup fails, FuselaOraria stays null and GetAdjustmentRules throws to the
+          // If the zone lookup fails, FusoOrario stays null and GetAdjustmentRules throws to the
           // caller.
-          TimeZoneInfo FuselaOraria = null;
+          TimeZoneInfo FusoOrario = null;
           try
           {
-              FuselaOraria = TimeZoneInfo.FindSystemTimeZoneById(TimeZoneString);
+              FusoOrario = TimeZoneInfo.FindSystemTimeZoneById(TimeZoneString);
           }
           catch (Exception) { }
           TimeZoneInfo.AdjustmentRule[] list2 = new TimeZoneInfo.AdjustmentRule[] { };
-          list2 = FuselaOraria.GetAdjustmentRules();
+          list2 = FusoOrario.GetAdjustmentRules();
           for (int i = 0; i < 10; i++)
           {
               TimeZoneInfo.AdjustmentRule rule1 = list2.FirstOrDefault(rule => rule.DateStart.Year <= Convert.ToInt32(Convert.ToInt32(Year) + i) && (rule.DateEnd.Year >= Convert.ToInt32(Convert.ToInt32(Year) + i)));
