@@ -187,11 +187,10 @@ namespace PRILAVIO
         /// </summary>
         public static void UpdateDatabase(string currentver,OleDbConnection miaConn )
         {
-            string kk = "0";
-            kk = DatabaseVersion(miaConn);
-            if (kk != currentver)
+            string versione = DatabaseVersion(miaConn);
+            if (versione != currentver)
             {
-                switch (kk)
+                switch (versione)
                 {
                     case "1.00":
                     {

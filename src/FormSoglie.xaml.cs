@@ -232,12 +232,12 @@ namespace PRILAVIO
                 {
                     listaVal.RemoveAt(0);
                     listaVal.Add(convVal);
-                    double file = 0;
+                    double somma = 0;
                     foreach (var item in listaVal)
-                        file += item;
+                        somma += item;
                     // The averaged value replaces the raw one from here on. The marker, the Tag
                     // and the converted label all use the five-sample mean.
-                    convVal = file / listaVal.Count;
+                    convVal = somma / listaVal.Count;
 
                     val = 400 * ((double)convVal / 65535);
                     imgRealTime.Margin = new Thickness(imgRealTime.Margin.Left, 0, 0, val + 85);
@@ -344,57 +344,57 @@ namespace PRILAVIO
 
         public void RiempiComboPullUp(ref System.Windows.Controls.ComboBox cb)
         {
-            DataSet DSourceCellTAR = new DataSet();
-            DSourceCellTAR.Tables.Add();
+            DataSet ds = new DataSet();
+            ds.Tables.Add();
 
-            DataColumn sWorkCell_Indice = new DataColumn("Indice", System.Type.GetType("System.String"));
-            DataColumn sWorkCell_Desc = new DataColumn("Descrizione", System.Type.GetType("System.String"));
+            DataColumn indice = new DataColumn("Indice", System.Type.GetType("System.String"));
+            DataColumn descrizione = new DataColumn("Descrizione", System.Type.GetType("System.String"));
 
-            DSourceCellTAR.Tables[0].Columns.Add(sWorkCell_Indice);
-            DSourceCellTAR.Tables[0].Columns.Add(sWorkCell_Desc);
+            ds.Tables[0].Columns.Add(indice);
+            ds.Tables[0].Columns.Add(descrizione);
 
-            object[] sDSNewRowLingue = new object[2];
+            object[] dataRow = new object[2];
 
-            sDSNewRowLingue[0] = 0;
-            sDSNewRowLingue[1] = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 109, true); 
-            DSourceCellTAR.Tables[0].Rows.Add(sDSNewRowLingue);  
-            sDSNewRowLingue = new object[2];
+            dataRow[0] = 0;
+            dataRow[1] = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 109, true); 
+            ds.Tables[0].Rows.Add(dataRow);  
+            dataRow = new object[2];
 
-            sDSNewRowLingue[0] = 1;
-            sDSNewRowLingue[1] = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 108, true); 
-            DSourceCellTAR.Tables[0].Rows.Add(sDSNewRowLingue);
+            dataRow[0] = 1;
+            dataRow[1] = StringheFunct.CercaStringa(300, _DatiGlobali.StringheGlobali, 108, true); 
+            ds.Tables[0].Rows.Add(dataRow);
     
 
-            cb.ItemsSource = DSourceCellTAR.Tables[0].DefaultView;
-            cb.DisplayMemberPath = DSourceCellTAR.Tables[0].Columns["Descrizione"].ToString();
-            cb.SelectedValuePath = DSourceCellTAR.Tables[0].Columns["Indice"].ToString();
+            cb.ItemsSource = ds.Tables[0].DefaultView;
+            cb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
+            cb.SelectedValuePath = ds.Tables[0].Columns["Indice"].ToString();
         }
 
         public void RiempiComboPolarity(ref System.Windows.Controls.ComboBox cb)
         {
-            DataSet DSourceCellTAR = new DataSet();
-            DSourceCellTAR.Tables.Add();
+            DataSet ds = new DataSet();
+            ds.Tables.Add();
 
-            DataColumn sWorkCell_Indice = new DataColumn("Indice", System.Type.GetType("System.String"));
-            DataColumn sWorkCell_Desc = new DataColumn("Descrizione", System.Type.GetType("System.String"));
+            DataColumn indice = new DataColumn("Indice", System.Type.GetType("System.String"));
+            DataColumn descrizione = new DataColumn("Descrizione", System.Type.GetType("System.String"));
 
-            DSourceCellTAR.Tables[0].Columns.Add(sWorkCell_Indice);
-            DSourceCellTAR.Tables[0].Columns.Add(sWorkCell_Desc);
+            ds.Tables[0].Columns.Add(indice);
+            ds.Tables[0].Columns.Add(descrizione);
 
-            object[] sDSNewRowLingue = new object[2];
+            object[] dataRow = new object[2];
 
-            sDSNewRowLingue[0] = 0;
-            sDSNewRowLingue[1] = StringheFunct.CercaStringa(301, _DatiGlobali.StringheGlobali, 114, true); 
-            DSourceCellTAR.Tables[0].Rows.Add(sDSNewRowLingue);  
+            dataRow[0] = 0;
+            dataRow[1] = StringheFunct.CercaStringa(301, _DatiGlobali.StringheGlobali, 114, true); 
+            ds.Tables[0].Rows.Add(dataRow);  
 
-            sDSNewRowLingue = new object[2];
-            sDSNewRowLingue[0] = 1;
-            sDSNewRowLingue[1] = StringheFunct.CercaStringa(301, _DatiGlobali.StringheGlobali, 113, true); 
-            DSourceCellTAR.Tables[0].Rows.Add(sDSNewRowLingue); 
+            dataRow = new object[2];
+            dataRow[0] = 1;
+            dataRow[1] = StringheFunct.CercaStringa(301, _DatiGlobali.StringheGlobali, 113, true); 
+            ds.Tables[0].Rows.Add(dataRow); 
 
-            cb.ItemsSource = DSourceCellTAR.Tables[0].DefaultView;
-            cb.DisplayMemberPath = DSourceCellTAR.Tables[0].Columns["Descrizione"].ToString();
-            cb.SelectedValuePath = DSourceCellTAR.Tables[0].Columns["Indice"].ToString();
+            cb.ItemsSource = ds.Tables[0].DefaultView;
+            cb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
+            cb.SelectedValuePath = ds.Tables[0].Columns["Indice"].ToString();
         }
 
         //************************************   Funzioni  grafiche  ***************************************

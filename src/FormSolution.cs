@@ -27,13 +27,12 @@ namespace PRILAVIO
         /// </summary>
         public int ID_SOLUZIONE = -1;
 
-        private GridViewColumnHeader _lastHeaderClicked = null;
         /// <summary>
         /// Kept across reloads so StructToForm applies the same direction again. The first load
         /// sorts descending.
         /// </summary>
         private ListSortDirection _lastDirection = ListSortDirection.Descending;
-        Primitives.DataGridColumnHeader _lastHeaderClicked1 = null;
+        Primitives.DataGridColumnHeader _lastHeaderClicked = null;
 
         /// <summary>
         /// The column the list is sorted by. Empty means NUM_SOLUZIONE, which StructToForm fills
@@ -134,14 +133,13 @@ namespace PRILAVIO
         {
             try
             {
-                GridViewColumnHeader headerClicked = e.OriginalSource as GridViewColumnHeader;
                 ListSortDirection direction;
                 // This is a hard cast, so a click from anything other than a column header throws
                 // here and ends in the empty catch.
-                Primitives.DataGridColumnHeader headerClicked1 = (Primitives.DataGridColumnHeader)e.OriginalSource;
-                if (headerClicked1 != null)
+                Primitives.DataGridColumnHeader headerClicked = (Primitives.DataGridColumnHeader)e.OriginalSource;
+                if (headerClicked != null)
                 {
-                    if (headerClicked1.Column.SortMemberPath != _sort)
+                    if (headerClicked.Column.SortMemberPath != _sort)
                     {
                         direction = ListSortDirection.Ascending;
                     }
@@ -156,26 +154,26 @@ namespace PRILAVIO
                             direction = ListSortDirection.Ascending;
                         }
                     }
-                    var header = headerClicked1.Column.SortMemberPath;
+                    var header = headerClicked.Column.SortMemberPath;
                     _sort = header;
                     Sort(header, direction);
                     if (direction == ListSortDirection.Ascending)
                     {
-                        headerClicked1.Column.HeaderTemplate =
+                        headerClicked.Column.HeaderTemplate =
                           Resources["HeaderTemplateArrowUp"] as DataTemplate;
                     }
                     else
                     {
-                        headerClicked1.Column.HeaderTemplate =
+                        headerClicked.Column.HeaderTemplate =
                           Resources["HeaderTemplateArrowDown"] as DataTemplate;
                     }
 
                     // Remove arrow from previously sorted header
-                    if (_lastHeaderClicked1 != null && _lastHeaderClicked1 != headerClicked1)
+                    if (_lastHeaderClicked != null && _lastHeaderClicked != headerClicked)
                     {
-                        if (_lastHeaderClicked1.Column != null) _lastHeaderClicked1.Column.HeaderTemplate = null;
+                        if (_lastHeaderClicked.Column != null) _lastHeaderClicked.Column.HeaderTemplate = null;
                     }
-                    _lastHeaderClicked1 = headerClicked1;
+                    _lastHeaderClicked = headerClicked;
                     _lastDirection = direction;
                     StructToForm();
                 }

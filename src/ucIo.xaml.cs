@@ -337,7 +337,7 @@ namespace PRILAVIO
         /// Refreshes the edit icon when the option list closes, so it agrees with the checkboxes
         /// the user just changed.
         /// </summary>
-        private void cmbSiaIpFlag_DropDownClosed(object sender, EventArgs e)
+        private void cmbOption_DropDownClosed(object sender, EventArgs e)
         {
             if (ckbRearm.IsChecked == true || ckbDeleteAlarm.IsChecked == true || ckbDeleteFault.IsChecked == true ||
                 ckbDeleteOther.IsChecked == true || ckbDisableAlarm.IsChecked == true || ckbDisableFault.IsChecked == true ||
@@ -355,7 +355,7 @@ namespace PRILAVIO
         /// The form is saved first, so the thresholds dialog opens with unsaved control changes and
         /// not the last loaded values.
         /// </summary>
-        private void btnTest_Click(object sender, RoutedEventArgs e)
+        private void btnSoglie_Click(object sender, RoutedEventArgs e)
         {
             FormToStruct(_index);
             FormSoglie fSoglie = new FormSoglie(_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds, _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.supervision,
@@ -550,8 +550,8 @@ namespace PRILAVIO
         private void btnCablaggio_Click(object sender, RoutedEventArgs e)
         {
             FormToStruct(_index);
-            FormImg fSoglie = new FormImg(ref _BRASATEC_Struct, _index, _DatiGlobali);
-            fSoglie.ShowDialog();
+            FormImg fImg = new FormImg(ref _BRASATEC_Struct, _index, _DatiGlobali);
+            fImg.ShowDialog();
         }
     }
 }

@@ -405,7 +405,7 @@ namespace PRILAVIO
                       {
                           object[] row = list[i];
                           TimeSpan offset = (TimeSpan)row[0];
-                          short off1 = Convert.ToInt16(offset.TotalSeconds);
+                          short offsetInSeconds = Convert.ToInt16(offset.TotalSeconds);
                           DateTime startDate = new DateTime(1970, 01, 01, 00, 00, 00, DateTimeKind.Utc);
                           DateTime start = Convert.ToDateTime(row[1]);
                           TimeSpan diff = start - startDate;
@@ -415,13 +415,13 @@ namespace PRILAVIO
 
 
                           _BRASATEC_Struct.Options.DaylightSavingItem[i * 2].DateTime = startInSeconds;
-                          _BRASATEC_Struct.Options.DaylightSavingItem[i * 2].Offset = off1;
+                          _BRASATEC_Struct.Options.DaylightSavingItem[i * 2].Offset = offsetInSeconds;
 
                           DateTime end = Convert.ToDateTime(row[2]);
-                          TimeSpan end1 = end - startDate;
-                          uint end2 = (uint)end1.TotalSeconds;
-                          _BRASATEC_Struct.Options.DaylightSavingItem[i * 2 + 1].DateTime = end2;
-                          _BRASATEC_Struct.Options.DaylightSavingItem[i * 2 + 1].Offset = Convert.ToInt16(off1 * -1);
+                          TimeSpan diffEnd = end - startDate;
+                          uint endInSeconds = (uint)diffEnd.TotalSeconds;
+                          _BRASATEC_Struct.Options.DaylightSavingItem[i * 2 + 1].DateTime = endInSeconds;
+                          _BRASATEC_Struct.Options.DaylightSavingItem[i * 2 + 1].Offset = Convert.ToInt16(offsetInSeconds * -1);
                       }
                   }
                   // With daylight saving on but no rules found, every slot is written as empty
@@ -775,19 +775,19 @@ namespace PRILAVIO
               FusoOrario = TimeZoneInfo.FindSystemTimeZoneById(TimeZoneString);
           }
           catch (Exception) { }
-          TimeZoneInfo.AdjustmentRule[] list2 = new TimeZoneInfo.AdjustmentRule[] { };
-          list2 = FusoOrario.GetAdjustmentRules();
+          TimeZoneInfo.AdjustmentRule[] adjustmentRules = new TimeZoneInfo.AdjustmentRule[] { };
+          adjustmentRules = FusoOrario.GetAdjustmentRules();
           for (int i = 0; i < 10; i++)
           {
-              TimeZoneInfo.AdjustmentRule rule1 = list2.FirstOrDefault(rule => rule.DateStart.Year <= Convert.ToInt32(Convert.ToInt32(Year) + i) && (rule.DateEnd.Year >= Convert.ToInt32(Convert.ToInt32(Year) + i)));
-              if (rule1 != null)
+              TimeZoneInfo.AdjustmentRule adjustmentRule = adjustmentRules.FirstOrDefault(rule => rule.DateStart.Year <= Convert.ToInt32(Convert.ToInt32(Year) + i) && (rule.DateEnd.Year >= Convert.ToInt32(Convert.ToInt32(Year) + i)));
+              if (adjustmentRule != null)
               {
                   object[] dataRow = new object[3];
-                  dataRow[0] = rule1.DaylightDelta;
-                  DateTime tempo = rule1.DaylightTransitionStart.TimeOfDay;
-                  tempo = GetFloatingDateRuleDate((rule1.DaylightTransitionStart), Convert.ToInt32(Convert.ToInt32(Year) + i));
+                  dataRow[0] = adjustmentRule.DaylightDelta;
+                  DateTime tempo = adjustmentRule.DaylightTransitionStart.TimeOfDay;
+                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionStart), Convert.ToInt32(Convert.ToInt32(Year) + i));
                   dataRow[1] = tempo;
-                  tempo = GetFloatingDateRuleDate((rule1.DaylightTransitionEnd), Convert.ToInt32(Convert.ToInt32(Year) + i));
+                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionEnd), Convert.ToInt32(Convert.ToInt32(Year) + i));
                   dataRow[2] = tempo;
 
                   list.Add(dataRow);
@@ -995,7 +995,7 @@ namespace PRILAVIO
            expGprs.IsExpanded = true;
       }
 
-      private void btnVolt1_Click(object sender, RoutedEventArgs e)
+      private void btnGsm_Click(object sender, RoutedEventArgs e)
       {
           if (expGsm.Visibility == System.Windows.Visibility.Hidden)
               expGsm.Visibility = System.Windows.Visibility.Visible;

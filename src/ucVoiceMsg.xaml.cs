@@ -174,12 +174,12 @@ namespace PRILAVIO {
                 // The low nibble holds the earlier sample, so it is decoded first into the even
                 // slot, then the high nibble into the odd slot: the shared state sees the codes in
                 // the encoder's order.
-                byte nnn = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0x0F));
-                pcm[i * 2] = global::WAV.IMAADPCM.decodeADPCM(nnn, ref state);
+                byte codice = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0x0F));
+                pcm[i * 2] = global::WAV.IMAADPCM.decodeADPCM(codice, ref state);
 
-                nnn = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0xF0));
-                nnn = Convert.ToByte(nnn >> 4);
-                pcm[i * 2 + 1] = global::WAV.IMAADPCM.decodeADPCM(nnn, ref state);
+                codice = Convert.ToByte((_BRASATEC_Struct.VoiceMsg[_index].Samples[i] & 0xF0));
+                codice = Convert.ToByte(codice >> 4);
+                pcm[i * 2 + 1] = global::WAV.IMAADPCM.decodeADPCM(codice, ref state);
             }
 
             // BitConverter uses machine byte order, little-endian on Windows, which matches WAV
@@ -188,8 +188,8 @@ namespace PRILAVIO {
             
             // Played as 8000 Hz, 16-bit mono; for example 4000 bytes give 8000 samples, one
             // second.
-            WAV.WaveMemoryStream MemoryStream = new WAV.WaveMemoryStream(buffBytePCM, 8000, 16, 1);
-            System.Media.SoundPlayer sp = new System.Media.SoundPlayer(MemoryStream._waveStream);
+            WAV.WaveMemoryStream waveStream = new WAV.WaveMemoryStream(buffBytePCM, 8000, 16, 1);
+            System.Media.SoundPlayer sp = new System.Media.SoundPlayer(waveStream._waveStream);
             sp.Play();
         }
 

@@ -163,21 +163,20 @@ namespace PRILAVIO
             }
         }
 
-        private GridViewColumnHeader _lastHeaderClicked = null;
         /// <summary>
         /// Descending is the starting direction, giving newest first on the first load.
         /// </summary>
         private ListSortDirection _lastDirection = ListSortDirection.Descending;
-        private DataGridColumnHeader _lastHeaderClicked1 = null;
+        private DataGridColumnHeader _lastHeaderClicked = null;
         
         public void GridViewColumnHeaderClickedHandler(object sender,
                                                 RoutedEventArgs e)
         {
             ListSortDirection direction;
             string header;
-            DataGridColumnHeader headerClicked1 = e.OriginalSource as DataGridColumnHeader;
+            DataGridColumnHeader headerClicked = e.OriginalSource as DataGridColumnHeader;
 
-            if (headerClicked1 != null && headerClicked1.Column != null)
+            if (headerClicked != null && headerClicked.Column != null)
             {
                 string HeaderByTag = _sort;
                 // _sort holds "AbsCount" after a date sort, but the date column's SortMemberPath
@@ -187,7 +186,7 @@ namespace PRILAVIO
                     HeaderByTag = "Data";
                 // Clicking a column other than the one currently sorted always starts Ascending.
                 // Clicking the same column flips the last direction.
-                if (headerClicked1.Column.SortMemberPath != HeaderByTag)
+                if (headerClicked.Column.SortMemberPath != HeaderByTag)
                     direction = ListSortDirection.Ascending;
                 else
                 {
@@ -198,32 +197,32 @@ namespace PRILAVIO
 
                     else direction = ListSortDirection.Ascending;
                 }
-                header = headerClicked1.Column.Header as string;
+                header = headerClicked.Column.Header as string;
                 _sort = header;
                 // _sort keeps the SortMemberPath, not the header text, because headers are
                 // replaced by localized strings and would not match the table column names.
-                _sort = headerClicked1.Column.SortMemberPath;//per ordinamento
-                header = headerClicked1.Column.SortMemberPath;//per ordinamento
+                _sort = headerClicked.Column.SortMemberPath;//per ordinamento
+                header = headerClicked.Column.SortMemberPath;//per ordinamento
                 Sort(header, direction);
 
                 if (direction == ListSortDirection.Ascending)
                 {
-                    headerClicked1.Column.HeaderTemplate =
+                    headerClicked.Column.HeaderTemplate =
                       Resources["HeaderTemplateArrowUp"] as DataTemplate;
                 }
                 else
                 {
-                    headerClicked1.Column.HeaderTemplate =
+                    headerClicked.Column.HeaderTemplate =
                       Resources["HeaderTemplateArrowDown"] as DataTemplate;
                 }
 
                 // Remove arrow from previously sorted header
-                if (_lastHeaderClicked1 != null && _lastHeaderClicked1 != headerClicked1)
+                if (_lastHeaderClicked != null && _lastHeaderClicked != headerClicked)
                 {
-                    if (_lastHeaderClicked1.Column != null) _lastHeaderClicked1.Column.HeaderTemplate = null;
+                    if (_lastHeaderClicked.Column != null) _lastHeaderClicked.Column.HeaderTemplate = null;
                 }
 
-                _lastHeaderClicked1 = headerClicked1;
+                _lastHeaderClicked = headerClicked;
                 _lastDirection = direction;
 
                 // The table is rebuilt from _BRASATEC_Struct and the sort reapplied from _sort and
