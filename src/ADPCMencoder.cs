@@ -282,7 +282,7 @@ namespace PRILAVIO
                 {
                     // Assumes the fmt chunk comes right after the RIFF header and the data chunk
                     // right after fmt; no chunk IDs are checked.
-                    BinaryReader binRfile = new BinaryReader((Stream)fout);
+                    BinaryReader binRfile = new BinaryReader(fout);
 
                     #region reading infos from wav file
                     //Header of Wave
@@ -330,7 +330,7 @@ namespace PRILAVIO
                                     {
                                         for (int i = 0; i < numberOfSamples; i++)
                                         {
-                                            rawSamples[i] = (short)binRfile.ReadInt16();
+                                            rawSamples[i] = binRfile.ReadInt16();
                                         }
                                     }
                                     else //8bits
@@ -362,7 +362,7 @@ namespace PRILAVIO
                                         // Averages each left/right pair into one mono value.
                                         for (int i = 0; i < numberOfSamples; i += 2)
                                         {
-                                            rawSamples[i / 2] = (short)(((short)binRfile.ReadInt16() + binRfile.ReadInt16()) / 2);
+                                            rawSamples[i / 2] = (short)((binRfile.ReadInt16() + binRfile.ReadInt16()) / 2);
                                         }
                                     }
                                     else

@@ -32,7 +32,7 @@ namespace PRILAVIO
                 myda.Fill(dset);
                 mycmd = null; myda = null;
                 if (dset.Tables[0].Rows.Count == 0) return 1;
-                else return Convert.ToInt32(Convert.ToInt32(dset.Tables[0].Rows[0]["MAXID"]) + 1);
+                else return Convert.ToInt32(dset.Tables[0].Rows[0]["MAXID"]) + 1;
             }
             catch (Exception )
             {
@@ -57,7 +57,7 @@ namespace PRILAVIO
                 myda.Fill(dset);
                 mycmd = null; myda = null;
                 if (dset.Tables[0].Rows.Count == 0) return 1;
-                else return Convert.ToInt32(Convert.ToInt32(dset.Tables[0].Rows[0]["MAXID"]) + 1);
+                else return Convert.ToInt32(dset.Tables[0].Rows[0]["MAXID"]) + 1;
             }
             catch (Exception )
             {

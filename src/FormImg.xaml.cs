@@ -69,7 +69,7 @@ namespace PRILAVIO
             else if (index >= 5)
             {
                 // Only direction 1 is treated as output; any other byte is drawn as an input.
-                if (_BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.direction == (byte)1)
+                if (_BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.direction == 1)
                 {
                     imgCablaggio.Source = new BitmapImage(new Uri("/Image/Cab_output.png", UriKind.Relative));
 

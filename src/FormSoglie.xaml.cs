@@ -70,9 +70,9 @@ namespace PRILAVIO
             _pullup = pullup;
             _polarity = polarity;
 
-            sld0.Value = (double)_thresholds[0];
-            sld1.Value = (double)_thresholds[1];
-            sld2.Value = (double)_thresholds[2];
+            sld0.Value = _thresholds[0];
+            sld1.Value = _thresholds[1];
+            sld2.Value = _thresholds[2];
 
             Pre0 = _thresholds[0];
             Pre1 = _thresholds[1];
@@ -175,7 +175,7 @@ namespace PRILAVIO
                         int.Parse(element.Attribute("repetition").Value),
                         int.Parse(element.Attribute("bit").Value),
                         uint.Parse(element.Attribute("address").Value, System.Globalization.NumberStyles.HexNumber),
-                        element.Attribute("extra").Value.ToString()));
+                        element.Attribute("extra").Value));
                     }
                     else if (element.Name.LocalName == "optionsSize")
                     {
@@ -183,7 +183,7 @@ namespace PRILAVIO
                     }
                 }
             }
-            progOptionsData = new byte[(int)ProgOptionsSize];
+            progOptionsData = new byte[ProgOptionsSize];
         }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
@@ -216,7 +216,7 @@ namespace PRILAVIO
                 double convVal = 0;
                 convVal = v;
                 //convert for vertical position
-                double val = 400 * ((double)convVal / 65535);
+                double val = 400 * (convVal / 65535);
 
                 imgRealTime.Margin = new Thickness(imgRealTime.Margin.Left, 0, 0, val + 85);
                 imgRealTime.Visibility = Visibility.Visible;
@@ -239,7 +239,7 @@ namespace PRILAVIO
                     // and the converted label all use the five-sample mean.
                     convVal = somma / listaVal.Count;
 
-                    val = 400 * ((double)convVal / 65535);
+                    val = 400 * (convVal / 65535);
                     imgRealTime.Margin = new Thickness(imgRealTime.Margin.Left, 0, 0, val + 85);
                     imgRealTime.Visibility = Visibility.Visible;
                     imgRealTime.Refresh();
@@ -722,7 +722,7 @@ namespace PRILAVIO
 
             v = rand.Next(0, 65535);
 
-            double val = 400 * ((double)v / 65535);
+            double val = 400 * (v / 65535);
 
             imgRealTime.Margin = new Thickness(imgRealTime.Margin.Left, 0, 0, val + 85);
 
@@ -832,12 +832,12 @@ namespace PRILAVIO
                                         // threshold of each record is kept. Only attribs.pullup is
                                         // used below.
                                         Tbio[i].Config.thresholds = new ushort[3];
-                                        Tbio[i].Config.thresholds[k] = Convert.ToUInt16(((progOptionsData[index]) + ((int)(progOptionsData[index + 1]) * 256)));
+                                        Tbio[i].Config.thresholds[k] = Convert.ToUInt16(progOptionsData[index] + progOptionsData[index + 1] * 256);
                                         index += 2;
 
                                     }
 
-                                    Tbio[i].Config.monostableDuration = Convert.ToUInt16(((progOptionsData[index]) + ((int)(progOptionsData[index + 1]) * 256)));
+                                    Tbio[i].Config.monostableDuration = Convert.ToUInt16(progOptionsData[index] + progOptionsData[index + 1] * 256);
 
 
                                     Tbio[i].Config.attribs.direction = Convert.ToByte(BRASATEC_Function.IsBitSet(progOptionsData[index + 2], 0));

@@ -207,7 +207,7 @@ namespace PRILAVIO
                 DV.Sort = _sort;
                 // The grid's ItemsSource is bound to DataContext, so this assignment is what
                 // refreshes the list.
-                this.DataContext = (DataView)cv.SourceCollection;
+                this.DataContext = cv.SourceCollection;
 
                 if (_lastDirection == ListSortDirection.Ascending)
                 {

@@ -99,8 +99,8 @@ namespace PRILAVIO
                 }
                 else return;
                 // A rate of 0 is normal speed, and a volume of 100 is the maximum.
-                speaker.Rate = Convert.ToInt32(0);
-                speaker.Volume = Convert.ToInt32(100);
+                speaker.Rate = 0;
+                speaker.Volume = 100;
                 // 8000 samples per second at 8 bits, mono, gives 8000 bytes of audio per second of
                 // speech, so 3 seconds make 24000 bytes.
                 SpeechAudioFormatInfo info = new SpeechAudioFormatInfo(8000, AudioBitsPerSample.Eight, AudioChannel.Mono);

@@ -579,8 +579,7 @@ namespace PRILAVIO
                 Byte[] byteIp = IPAddress.Parse(txtIp.Text).GetAddressBytes();
                 // byteIp[0] lands in the lowest byte, matching how StructToForm reads IP back. If
                 // parsing fails, the stored IP keeps its previous value.
-                _BRASATEC_Struct.Contact[index].IP = Convert.ToUInt32(Convert.ToUInt32(
-                   Convert.ToUInt32(Convert.ToUInt32(Convert.ToUInt32(byteIp[3] * 256) + byteIp[2]) * 256) + byteIp[1]) * 256 + byteIp[0]);
+                _BRASATEC_Struct.Contact[index].IP = ((byteIp[3] * 256u + byteIp[2]) * 256 + byteIp[1]) * 256 + byteIp[0];
             }
             catch (System.Exception e)
             {
@@ -697,11 +696,11 @@ namespace PRILAVIO
             // SelectedIndex works here because the encryption rows are added in order, with Indice
             // 0 to 3. Index 1 gives 16 characters, 2 gives 24 and 3 gives 32.
             int len = 32;
-            if (Convert.ToInt32(cmbEncryption.SelectedIndex.ToString()) == 1)
+            if (cmbEncryption.SelectedIndex == 1)
                 len = 16;
-            else if (Convert.ToInt32(cmbEncryption.SelectedIndex.ToString()) == 2)
+            else if (cmbEncryption.SelectedIndex == 2)
                 len = 24;
-            else if (Convert.ToInt32(cmbEncryption.SelectedIndex.ToString()) == 3)
+            else if (cmbEncryption.SelectedIndex == 3)
                 len = 32;
             if (ckbHex.IsChecked == true)
             {
@@ -945,7 +944,7 @@ namespace PRILAVIO
             catch (System.Exception c)
             {
                 // Text that is not a valid IP address is replaced by 0.0.0.0.
-                txtIp.Text = new IPAddress((Int32)0x00000000).ToString();
+                txtIp.Text = new IPAddress(0x00000000).ToString();
             }
         }
 
@@ -1013,11 +1012,11 @@ namespace PRILAVIO
                     }
                 }
                 DateTime dfrom = new DateTime();
-                dfrom += TimeSpan.FromSeconds(Convert.ToDouble(superStart));
+                dfrom += TimeSpan.FromSeconds(superStart);
                 txtSupervisionStartTime.Text = dfrom.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 
                 DateTime dto = new DateTime();
-                dto += TimeSpan.FromSeconds(Convert.ToDouble(superStop));
+                dto += TimeSpan.FromSeconds(superStop);
                 
                 txtSupervisionStopTime.Text = dto.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture);
 

@@ -241,9 +241,9 @@ namespace PRILAVIO
             cmbDirection.SelectedValue = _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.direction;
             SetDirection(_BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.direction);
             cmbPolarity.SelectedValue = _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.polarity;
-            nudTr1.Value = (int)_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[0];
-            nudTr2.Value = (int)_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[1];
-            nudTr3.Value = (int)_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[2];
+            nudTr1.Value = _BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[0];
+            nudTr2.Value = _BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[1];
+            nudTr3.Value = _BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[2];
             // The device stores the duration in units ten times finer than the control shows, so a
             // stored 50 is shown as 5. Integer division drops the remainder, so 55 also shows as
             // 5.
@@ -364,9 +364,9 @@ namespace PRILAVIO
 
             // The dialog works on the shared structure, so its thresholds, polarity, supervision
             // and pull-up are read back into the controls after it closes.
-            nudTr1.Value = (int)_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[0];
-            nudTr2.Value = (int)_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[1];
-            nudTr3.Value = (int)_BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[2];
+            nudTr1.Value = _BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[0];
+            nudTr2.Value = _BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[1];
+            nudTr3.Value = _BRASATEC_Struct.TerminalBlockIO[_index].Config.thresholds[2];
 
             cmbPolarity.SelectedValue = _BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.polarity;
             ckbSupervision.IsChecked = BRASATEC_Function.IsBitSet(_BRASATEC_Struct.TerminalBlockIO[_index].Config.attribs.supervision, 0);

@@ -195,8 +195,8 @@ namespace PRILAVIO
         /// </summary>
         public void StructToForm()
       {
-          sldVolumeIn.Value = Convert.ToDouble((_BRASATEC_Struct.Gsm.VolumeIn)); ;
-          sldVolumeOut.Value = Convert.ToDouble((_BRASATEC_Struct.Gsm.VolumeOut));
+          sldVolumeIn.Value = _BRASATEC_Struct.Gsm.VolumeIn;
+          sldVolumeOut.Value = _BRASATEC_Struct.Gsm.VolumeOut;
           cmbVolumeBalance.SelectedValue = _BRASATEC_Struct.Gsm.VolumeBalance;
           cmbNumSmsForwarding.SelectedValue = _BRASATEC_Struct.Gsm.NumSmsForwarding;      
           txtApn.Text = _BRASATEC_Struct.Gprs.APN_Name;
@@ -230,7 +230,7 @@ namespace PRILAVIO
 
           btnGPRS.IsEnabled = ckbGprs.IsChecked.Value;
           btnGsm.IsEnabled = ckbGsm.IsChecked.Value;
-          nudDelayMissingPSTN.Value = Convert.ToInt32(_BRASATEC_Struct.Options.DelayMissingPSTN);
+          nudDelayMissingPSTN.Value = _BRASATEC_Struct.Options.DelayMissingPSTN;
           nudMainsFaultDelay.Value = _BRASATEC_Struct.Options.MainsFaultDelay;
           nudCallAttempts.Value = _BRASATEC_Struct.Options.CallAttempts;
           nudRepeatMessage.Value = _BRASATEC_Struct.Options.RepeatMessage;
@@ -277,8 +277,8 @@ namespace PRILAVIO
           else if (_BRASATEC_Struct.CreditCheck.Option == 0)
               rdbAuto.IsChecked = true;
 
-          nudPeriod.Value = (int)_BRASATEC_Struct.CreditCheck.CreditCheckPeriod;
-          nudThreshold.Value = (int)_BRASATEC_Struct.CreditCheck.CreditThreshold;
+          nudPeriod.Value = _BRASATEC_Struct.CreditCheck.CreditCheckPeriod;
+          nudThreshold.Value = _BRASATEC_Struct.CreditCheck.CreditThreshold;
           
             // Only parameter set 0 is edited on this page.
             ckbRequestUssd.IsChecked = Convert.ToBoolean(_BRASATEC_Struct.CreditCheck.Param[0].Flags.RequestUssd);
@@ -779,15 +779,15 @@ namespace PRILAVIO
           adjustmentRules = FusoOrario.GetAdjustmentRules();
           for (int i = 0; i < 10; i++)
           {
-              TimeZoneInfo.AdjustmentRule adjustmentRule = adjustmentRules.FirstOrDefault(rule => rule.DateStart.Year <= Convert.ToInt32(Convert.ToInt32(Year) + i) && (rule.DateEnd.Year >= Convert.ToInt32(Convert.ToInt32(Year) + i)));
+              TimeZoneInfo.AdjustmentRule adjustmentRule = adjustmentRules.FirstOrDefault(rule => rule.DateStart.Year <= Year + i && (rule.DateEnd.Year >= Year + i));
               if (adjustmentRule != null)
               {
                   object[] dataRow = new object[3];
                   dataRow[0] = adjustmentRule.DaylightDelta;
                   DateTime tempo = adjustmentRule.DaylightTransitionStart.TimeOfDay;
-                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionStart), Convert.ToInt32(Convert.ToInt32(Year) + i));
+                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionStart), Year + i);
                   dataRow[1] = tempo;
-                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionEnd), Convert.ToInt32(Convert.ToInt32(Year) + i));
+                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionEnd), Year + i);
                   dataRow[2] = tempo;
 
                   list.Add(dataRow);

@@ -52,21 +52,21 @@ namespace PRILAVIO
             RiempiComboWhere(ref this.cmbWhere);
             RiempiComboWho(ref this.cmbWho);
 
-            this.lblEvent.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 146, true);
-            this.lblWhich.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 124, true);
-            this.lblOutput.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 129, true);
-            this.lblContact.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 135, true);
+            this.lblEvent.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 146, true);
+            this.lblWhich.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 124, true);
+            this.lblOutput.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 129, true);
+            this.lblContact.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 135, true);
             // The hidden first item of the contacts combo is selected by default, so its caption
             // is what the closed combo shows.
-            this.cbiContact.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 135, true);
-            this.lblSms.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 136, true);
+            this.cbiContact.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 135, true);
+            this.lblSms.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 136, true);
 
-            this.lblCidEvent.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 138, true);
-            this.lblSiaAct.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 139, true);
-            this.lblSiaRest.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 140, true);
-            this.lblWhere.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 141, true);
-            this.lblWho.Content = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 142, true);
-            this.expVoicemsg.Header = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 143, true);
+            this.lblCidEvent.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 138, true);
+            this.lblSiaAct.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 139, true);
+            this.lblSiaRest.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 140, true);
+            this.lblWhere.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 141, true);
+            this.lblWho.Content = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 142, true);
+            this.expVoicemsg.Header = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 143, true);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace PRILAVIO
                 // An unnamed contact falls back to the generic translated "contact" text, so every
                 // entry still shows a label.
                 if (sContact == "")
-                    sContact = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 135, true);
+                    sContact = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 135, true);
 
                 ckbCon.Content = sContact + " (" + Convert.ToString(i + 1) + ")";
 
@@ -114,7 +114,7 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 65535;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 145, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 145, true);
             _ds.Tables[0].Rows.Add(obj);
 
             for (Int32 i = 0; i < 1000; i++)
@@ -147,7 +147,7 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 255;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 145, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 145, true);
             _ds.Tables[0].Rows.Add(obj);
 
             for (Int32 i = 0; i < 100; i++)
@@ -180,14 +180,14 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 255;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 145, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 145, true);
             _ds.Tables[0].Rows.Add(obj);
 
             for (Int32 i = 0; i < 32; i++)
             {
                 string sVoiceMessage = _BRASATEC_Struct.Sms[i].Label;
                 if (sVoiceMessage == "")
-                    sVoiceMessage = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 136, true);
+                    sVoiceMessage = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 136, true);
 
                 obj = new object[2];
                 obj[0] = i;
@@ -218,14 +218,14 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 255;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
             _ds.Tables[0].Rows.Add(obj);
 
             for (Int32 i = 0; i < 100; i++)
             {
                 string sVoiceMessage = _BRASATEC_Struct.VoiceMsg[i].Label;
                 if (sVoiceMessage == "")
-                    sVoiceMessage = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 143, true);
+                    sVoiceMessage = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 143, true);
 
                 obj = new object[2];
                 obj[0] = i;
@@ -254,22 +254,22 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 255;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
             _ds.Tables[0].Rows.Add(obj);
             //------------
             obj = new object[2];
             obj[0] = 0;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 126, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 126, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 1;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 127, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 127, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 2;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 128, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 128, true);
             _ds.Tables[0].Rows.Add(obj);
 
             cb.ItemsSource = _ds.Tables[0].DefaultView;
@@ -294,27 +294,27 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 255;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
             _ds.Tables[0].Rows.Add(obj);
             //------------
             obj = new object[2];
             obj[0] = 3;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 131, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 131, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 5;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 132, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 132, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 6;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 133, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 133, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 7;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 134, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 134, true);
             _ds.Tables[0].Rows.Add(obj);
 
             cb.ItemsSource = _ds.Tables[0].DefaultView;
@@ -340,117 +340,117 @@ namespace PRILAVIO
 
             object[] obj = new object[2];
             obj[0] = 65535;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 101, true);
             _ds.Tables[0].Rows.Add(obj);
             //----------------------------
             obj = new object[2];
             obj[0] = 0;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 102, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 102, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 1;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 103, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 103, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 2;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 104, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 104, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 3;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 105, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 105, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 4;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 106, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 106, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 6;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 107, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 107, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 7;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 108, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 108, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 8;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 109, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 109, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 9;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 110, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 110, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 10;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 111, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 111, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 11;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 112, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 112, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 12;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 113, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 113, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 13;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 114, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 114, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 14;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 115, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 115, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 17;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 116, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 116, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 19;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 117, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 117, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 20;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 118, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 118, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 21;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 119, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 119, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 22;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 120, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 120, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 23;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 121, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 121, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 24;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 122, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 122, true);
             _ds.Tables[0].Rows.Add(obj);
 
             obj = new object[2];
             obj[0] = 25;
-            obj[1] = (string)StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 123, true);
+            obj[1] = StringheFunct.CercaStringa(500, _DatiGlobali.StringheGlobali, 123, true);
             _ds.Tables[0].Rows.Add(obj);
 
             cb.ItemsSource = _ds.Tables[0].DefaultView;

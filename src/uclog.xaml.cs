@@ -87,7 +87,6 @@ namespace PRILAVIO
                 DataView view = lDs.Tables[0].DefaultView;               
                 
                 System.ComponentModel.ICollectionView groupView =
-               (System.ComponentModel.ICollectionView)
                System.Windows.Data.CollectionViewSource.GetDefaultView(view);
                 groupView.SortDescriptions.Clear();
 
@@ -107,7 +106,7 @@ namespace PRILAVIO
                 view.Sort = _sort;
                 // The grid's ItemsSource binds to DataContext, so assigning the view here is what
                 // refreshes the displayed rows.
-                this.DataContext = (DataView)groupView.SourceCollection;
+                this.DataContext = groupView.SourceCollection;
 
                 if (_lastDirection == ListSortDirection.Ascending)
                 {
