@@ -105,12 +105,12 @@ namespace PRILAVIO
                     DataRow dr = ds.Tables["ApplicationSetting"].Rows[0];
                     ret = dr["VersioneDB"].ToString();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     ret = "0";
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 ret = "0";
             }
@@ -154,12 +154,12 @@ namespace PRILAVIO
                     if (dr["SField1"] != System.DBNull.Value)
                         ret = dr["SField1"].ToString();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     ret = "000";
                 } 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 ret = "00";
             }
@@ -216,10 +216,8 @@ namespace PRILAVIO
         public static bool EliminaTutteSOLUZIONI(int ID_SOLUZIONE, OleDbConnection miaConn)
         {
             OleDbCommand mycmd;
-            OleDbDataAdapter myda;
             DataSet dset = new DataSet();
             string strsql;
-            bool trovato = false;
             try
             {
                 //--TABELLA BACNET
@@ -647,7 +645,6 @@ namespace PRILAVIO
             OleDbConnection miaConn = new OleDbConnection();
             try
             {
-                OleDbDataAdapter myDR;
                 DataSet dset = new DataSet();
                 string newsearch = "";
                 if (ApriChiudiConnessione(ref miaConn, "", "", Brasatec_General.PathDataDB(), true))
@@ -682,7 +679,6 @@ namespace PRILAVIO
                         }
                     }
                     mycmd = null;
-                    myDR = null;
                     miaConn.Close();
                     return true;
                 }
@@ -762,10 +758,8 @@ namespace PRILAVIO
         public static bool EliminaSOLUZIONE(ref Brasatec_Struct _BRASATEC_Struct, int ID_SOLUZIONE, OleDbConnection miaConn)
         {
             OleDbCommand mycmd;
-            OleDbDataAdapter myda;
             DataSet dset = new DataSet();
             string strsql;
-            bool trovato = false;
             try
             {
 

@@ -53,7 +53,6 @@ namespace PRILAVIO
                 string file1 = System.IO.Path.GetFileName(file);
                 ds.Tables[0].Rows.Add(file1, fileName.ToUpper());
             }
-            DataView TheDefaultView = ds.Tables[0].DefaultView;
 
             cmb.ItemsSource = ds.Tables[0].DefaultView;
 

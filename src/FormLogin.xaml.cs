@@ -167,8 +167,7 @@ namespace PRILAVIO
         
         try
         {
-            System.Data.DataSet ds = new System.Data.DataSet();
-            ds = Database.CaricaDatasetUtente(username);
+            System.Data.DataSet ds = Database.CaricaDatasetUtente(username);
         
             if (ds.Tables[0].Rows.Count > 0)
             {

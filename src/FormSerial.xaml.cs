@@ -48,7 +48,6 @@ namespace PRILAVIO
             {
                 ds.Tables[0].Rows.Add(ports[i], ports[i]);
             }
-            DataView TheDefaultView = ds.Tables[0].DefaultView;
 
             cmb.ItemsSource = ds.Tables[0].DefaultView;
 

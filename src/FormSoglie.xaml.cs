@@ -213,8 +213,7 @@ namespace PRILAVIO
                 // starts at byte 8 + 2n, so input 5 is read from bytes 18 and 19.
                 ushort v = BitConverter.ToUInt16(rtData, OFFSET_TBIO_ADC_VALUE + _index * 2);
 
-                double convVal = 0;
-                convVal = v;
+                double convVal = v;
                 //convert for vertical position
                 double val = 400 * (convVal / 65535);
 

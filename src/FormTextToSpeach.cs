@@ -51,7 +51,6 @@ namespace PRILAVIO
             DS.Tables[0].Columns.Add(DC2);
             Object[] objRow = new Object[2];
 
-            objRow = new Object[2];
             objRow[0] = "<select>";
             objRow[1] = "<select>";
             DS.Tables[0].Rows.Add(objRow);
@@ -66,7 +65,6 @@ namespace PRILAVIO
                 DS.Tables[0].Rows.Add(objRow);
                 if (info.Culture.DisplayName == System.Globalization.CultureInfo.CurrentCulture.DisplayName) linguadefault = info.Name;
             }
-            DataView dataview = DS.Tables[0].DefaultView;
             cmb.ItemsSource = DS.Tables[0].DefaultView;
             cmb.DisplayMemberPath = DS.Tables[0].Columns["Descrizione"].ToString();
             cmb.SelectedValuePath = DS.Tables[0].Columns["Indice"].ToString();

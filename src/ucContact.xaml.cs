@@ -121,7 +121,6 @@ namespace PRILAVIO
                 row[1] = lb + " (" + Convert.ToString(i + 1)+ ")";
                 ds.Tables[0].Rows.Add(row);
             }
-            DataView dk = ds.Tables[0].DefaultView;
             cb.ItemsSource = ds.Tables[0].DefaultView;
             cb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
             cb.SelectedValuePath = ds.Tables[0].Columns["Indice"].ToString();
@@ -169,7 +168,6 @@ namespace PRILAVIO
             row[1] = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 112, true);
             ds.Tables[0].Rows.Add(row);
 
-            DataView dk = ds.Tables[0].DefaultView;
 
             cb.ItemsSource = ds.Tables[0].DefaultView;
             cb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
@@ -207,7 +205,6 @@ namespace PRILAVIO
             row[1] = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 130, true);
             ds.Tables[0].Rows.Add(row);
 
-            DataView dk = ds.Tables[0].DefaultView;
 
             cb.ItemsSource = ds.Tables[0].DefaultView;
             cb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
@@ -235,7 +232,6 @@ namespace PRILAVIO
             row[1] = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 123, true);
             ds.Tables[0].Rows.Add(row);
 
-            DataView dk = ds.Tables[0].DefaultView;
 
             cb.ItemsSource = ds.Tables[0].DefaultView;
             cb.DisplayMemberPath = ds.Tables[0].Columns["Descrizione"].ToString();
@@ -406,7 +402,7 @@ namespace PRILAVIO
                     else
                         txtSupervisionPeriod2.Text = "00 " + SuperTime.Hour.ToString("00") + ":" + SuperTime.Minute.ToString("00");
                 }
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                     // If the period cannot be shown, it is marked off with 0xFFFFFFFF, the same
                     // value FormToStruct writes when supervision is unchecked.
@@ -568,7 +564,7 @@ namespace PRILAVIO
                     }
                 }
 
-                catch (System.Exception e)
+                catch (System.Exception)
                 {
                 }
             }
@@ -581,7 +577,7 @@ namespace PRILAVIO
                 // parsing fails, the stored IP keeps its previous value.
                 _BRASATEC_Struct.Contact[index].IP = ((byteIp[3] * 256u + byteIp[2]) * 256 + byteIp[1]) * 256 + byteIp[0];
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
             }
             _BRASATEC_Struct.Contact[index].Number = txtNumber.Text;
@@ -744,7 +740,7 @@ namespace PRILAVIO
                     }
                     txtKey.MaxLength = len;
                 }
-                catch (System.Exception t)
+                catch (System.Exception)
                 {
                 }
             }
@@ -941,7 +937,7 @@ namespace PRILAVIO
             {
                 Byte[] byteIp = IPAddress.Parse(txtIp.Text).GetAddressBytes();
             }
-            catch (System.Exception c)
+            catch (System.Exception)
             {
                 // Text that is not a valid IP address is replaced by 0.0.0.0.
                 txtIp.Text = new IPAddress(0x00000000).ToString();
@@ -988,8 +984,7 @@ namespace PRILAVIO
                 // as FormToStruct is applied, and both boxes are rewritten.
                 String[] timedeal = txtSupervisionStartTime.Text.Split(':');
                 TimeSpan superTime = new TimeSpan(Convert.ToInt32(timedeal[0]), Convert.ToInt32(timedeal[1]), 0);
-                UInt32 timeTmp = Convert.ToUInt32(superTime.TotalSeconds);
-                UInt32 superStart = Convert.ToUInt32(timeTmp);
+                UInt32 superStart = Convert.ToUInt32(superTime.TotalSeconds);
                 timedeal = txtSupervisionStopTime.Text.Split(':');
                 superTime = new TimeSpan(Convert.ToInt32(timedeal[0]), Convert.ToInt32(timedeal[1]), 0);
 
@@ -1022,7 +1017,7 @@ namespace PRILAVIO
 
             }
 
-            catch (System.Exception t)
+            catch (System.Exception)
             {
             }
 

@@ -168,7 +168,6 @@ namespace PRILAVIO
 
           object[] dataRow = new object[2];
 
-          dataRow = new object[2];
           dataRow[0] = 0;
           dataRow[1] = StringheFunct.CercaStringa(200, _DatiGlobali.StringheGlobali, 114, true);
           table.Tables[0].Rows.Add(dataRow);
@@ -183,7 +182,6 @@ namespace PRILAVIO
           dataRow[1] = StringheFunct.CercaStringa(200, _DatiGlobali.StringheGlobali, 116, true);
           table.Tables[0].Rows.Add(dataRow);
 
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -497,7 +495,6 @@ namespace PRILAVIO
 
           object[] dataRow = new object[2];
 
-          dataRow = new object[2];
           dataRow[0] = (Byte)255;
           dataRow[1] = "N/D";
           table.Tables[0].Rows.Add(dataRow);
@@ -517,7 +514,6 @@ namespace PRILAVIO
               table.Tables[0].Rows.Add(dataRow);
 
           }
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -540,7 +536,6 @@ namespace PRILAVIO
 
           object[] dataRow = new object[2];
 
-          dataRow = new object[2];
           // This text uses string group 400, not 200 like the rest of the page.
           dataRow[0] = (Byte)255;
           dataRow[1] = StringheFunct.CercaStringa(400, _DatiGlobali.StringheGlobali, 107, true);
@@ -560,7 +555,6 @@ namespace PRILAVIO
               table.Tables[0].Rows.Add(dataRow);
 
           }
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -581,7 +575,6 @@ namespace PRILAVIO
           table.Tables[0].Columns.Add(descrizione);
 
           object[] dataRow = new     object[2];
-          dataRow = new object[2];
           dataRow[0] = "1";
           dataRow[1] = StringheFunct.CercaStringa(200, _DatiGlobali.StringheGlobali, 102, true);
           table.Tables[0].Rows.Add(dataRow);
@@ -591,7 +584,6 @@ namespace PRILAVIO
           dataRow[1] = StringheFunct.CercaStringa(200, _DatiGlobali.StringheGlobali, 103, true);
           table.Tables[0].Rows.Add(dataRow);
     
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -608,7 +600,6 @@ namespace PRILAVIO
           table.Tables[0].Columns.Add(descrizione);
 
           object[] dataRow = new object[2];
-          dataRow = new object[2];
           dataRow[0] = "0";
           dataRow[1] = "_Opzioni programmabili";
           table.Tables[0].Rows.Add(dataRow);
@@ -628,7 +619,6 @@ namespace PRILAVIO
           dataRow[1] = "_WIND";
           table.Tables[0].Rows.Add(dataRow);
 
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -650,7 +640,6 @@ namespace PRILAVIO
 
           object[] dataRow = new object[2];
 
-          dataRow = new object[2];
           dataRow[0] = "255";
           dataRow[1] = StringheFunct.CercaStringa(200, _DatiGlobali.StringheGlobali, 151, true); ;
           table.Tables[0].Rows.Add(dataRow);
@@ -662,7 +651,6 @@ namespace PRILAVIO
               dataRow[1] = i;
               table.Tables[0].Rows.Add(dataRow);
           }
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -696,7 +684,6 @@ namespace PRILAVIO
                   timezone = timezones.Id;
               table.Tables[0].Rows.Add(dataRow);
           }
-          DataView dv = table.Tables[0].DefaultView;
           cb.ItemsSource = table.Tables[0].DefaultView;
           cb.DisplayMemberPath = table.Tables[0].Columns["Descrizione"].ToString();
           cb.SelectedValuePath = table.Tables[0].Columns["Indice"].ToString();
@@ -754,8 +741,7 @@ namespace PRILAVIO
           TimeZone zona = TimeZone.CurrentTimeZone;
           list.Clear();
           
-          string timezone = "Eastern Standard Time";
-          timezone = TimeZone.CurrentTimeZone.StandardName;
+          string timezone = TimeZone.CurrentTimeZone.StandardName;
           foreach (TimeZoneInfo timezones in TimeZoneInfo.GetSystemTimeZones())
           {
               if (zona.StandardName == timezones.StandardName)
@@ -775,8 +761,7 @@ namespace PRILAVIO
               FusoOrario = TimeZoneInfo.FindSystemTimeZoneById(TimeZoneString);
           }
           catch (Exception) { }
-          TimeZoneInfo.AdjustmentRule[] adjustmentRules = new TimeZoneInfo.AdjustmentRule[] { };
-          adjustmentRules = FusoOrario.GetAdjustmentRules();
+          TimeZoneInfo.AdjustmentRule[] adjustmentRules = FusoOrario.GetAdjustmentRules();
           for (int i = 0; i < 10; i++)
           {
               TimeZoneInfo.AdjustmentRule adjustmentRule = adjustmentRules.FirstOrDefault(rule => rule.DateStart.Year <= Year + i && (rule.DateEnd.Year >= Year + i));
@@ -784,8 +769,7 @@ namespace PRILAVIO
               {
                   object[] dataRow = new object[3];
                   dataRow[0] = adjustmentRule.DaylightDelta;
-                  DateTime tempo = adjustmentRule.DaylightTransitionStart.TimeOfDay;
-                  tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionStart), Year + i);
+                  DateTime tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionStart), Year + i);
                   dataRow[1] = tempo;
                   tempo = GetFloatingDateRuleDate((adjustmentRule.DaylightTransitionEnd), Year + i);
                   dataRow[2] = tempo;
@@ -806,8 +790,7 @@ namespace PRILAVIO
           for (int i = 0; i < list.Count; i++)
           {
 
-              object[] dataRow = new object[3];
-              dataRow = list[i];
+              object[] dataRow = list[i];
               table.Tables[0].Rows.Add(dataRow);
 
           }
@@ -1229,7 +1212,6 @@ namespace PRILAVIO
       /// </summary>
       private void txtRequestNumber_PreviewKeyDown(object sender, KeyEventArgs e)
       {
-          Key k = e.Key;
           if (e.Key == Key.Space)
               e.Handled = true;
 

@@ -63,7 +63,6 @@ namespace PRILAVIO
                 lDs.Tables[0].Columns.Add(lDataColumn2);
                 lDs.Tables[0].Columns.Add(lDataColumn3);
                             
-                List<Brasatec_Struct.T_LogElement> lLoggerList = new List<Brasatec_Struct.T_LogElement>();               
                 
                 for (int I = 0; I < _BRASATEC_Struct.Logger.Length; I++)
                 {
@@ -80,7 +79,6 @@ namespace PRILAVIO
                             MyRow[3] = _BRASATEC_Struct.Logger[I].EventString;
                                                         
                             lDs.Tables[0].Rows.Add(MyRow);
-                            lLoggerList.Add(_BRASATEC_Struct.Logger[I]);
                         }
                 }
                 
@@ -196,8 +194,6 @@ namespace PRILAVIO
 
                     else direction = ListSortDirection.Ascending;
                 }
-                header = headerClicked.Column.Header as string;
-                _sort = header;
                 // _sort keeps the SortMemberPath, not the header text, because headers are
                 // replaced by localized strings and would not match the table column names.
                 _sort = headerClicked.Column.SortMemberPath;//per ordinamento
