@@ -657,7 +657,7 @@ namespace PRILAVIO
                     mycmd = null;
 
                     string avail = "";
-                    for (int k = 0; k < 100; k++)
+                    for (int k = 0; k < Brasatec_Struct.MAX_NUM_USER; k++)
                     {
                         if (_BRASATEC_Struct.User[k].isPresent)
                         {

@@ -644,7 +644,7 @@ namespace PRILAVIO
                         {
                             nudThr2.Maximum = max;
                             nudThr2.Value = max;
-                            v2 = 61649;
+                            v2 = max;
                             R2 = (v2 * 500 * -1) / (v2 - 61650);
                         }
 
